@@ -1,0 +1,34 @@
+internal class MusicToggle
+: UnityEngine.MonoBehaviour
+{
+	public UVAnimationFrame Anim;
+
+	public BgmController Bgm;
+
+	private bool firstRun = true;
+
+	private void Update()
+	{
+		bool flag;
+		if (this.firstRun)
+		{
+			BgmStates a = (BgmStates)UnityEngine.PlayerPrefs.GetInt("bgm", (int)this.Bgm.MusicState);
+			flag = (a == BgmStates.Playing);
+			this.Bgm.MusicState = a;
+			this.Anim.FrameX = ((!flag) ? 1 : 0);
+		}
+		else if (GameDataMgr.Instance == null || !GameDataMgr.Instance.IsLocalTurn || GameDataMgr.Instance.TurnState != KoreStates.SobTest)
+		{
+			// FrameX 0 marks playing, so the icon holds the current state before flipping.
+			flag = (this.Anim.FrameX == 0);
+			this.Anim.FrameX = ((!flag) ? 0 : 1);
+			this.Bgm.MusicState = ((!flag) ? BgmStates.Playing : BgmStates.Muted);
+			UnityEngine.PlayerPrefs.SetInt("bgm", (int)this.Bgm.MusicState);
+			UnityEngine.PlayerPrefs.Save();
+		}
+		this.Anim.FrameY = 0;
+		this.firstRun = false;
+		// Runs once per enable, so re-enabling the component is what triggers the next toggle.
+		base.enabled = false;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; Start does nothing.
+/// </summary>
+public class SimpleUnityAdScript : MonoBehaviour {
+	void Start () {
+	}
+}
