@@ -1,5 +1,33 @@
 using UnityEngine;
 
+// Base of the animations that follow a Timer01 on the same object: GetScaled01 is the timer's
+// Pos01, which subclasses map onto their Targets.
+public class Anim01 : MonoBehaviour
+{
+    public GameObject[] Targets = new GameObject[0];
+    public bool ApplyWorldTransform;
+
+    Timer01 timer;
+
+    public float GetScaled01()
+    {
+        if (timer == null && (timer = GetComponent<Timer01>()) == null)
+            throw new UnityException("Anim01 on gob=" + gameObject.name + " needs a Timer01.");
+        return timer.Pos01;
+    }
+
+    // Lerps without clamping t, so a timer's bounce past its ends carries through.
+    public static float LerpUnchecked(float from, float to, float t)
+    {
+        return from + (to - from) * t;
+    }
+
+    public static Vector3 LerpUnchecked(Vector3 from, Vector3 to, float t)
+    {
+        return from + (to - from) * t;
+    }
+}
+
 /// <summary>
 /// Rotation follows the shared timer position, so this needs a Timer01 on the same object.
 /// </summary>

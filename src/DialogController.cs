@@ -85,7 +85,7 @@ internal class DialogController : MonoBehaviour
 		GameDataMgr GDM = GameDataMgr.Instance;
 		// Vibrates once, a quarter second into a "Pre" state on the local turn. vibeDelay stays at
 		// or below 0 after that.
-		bool localTurnCountdown = GDM != null && GDM.IsLocalTurn && GDM.State.ToString().StartsWith("Pre");
+		bool localTurnCountdown = GDM != null && GDM.IsLocalTurn && GDM.TurnState.ToString().StartsWith("Pre");
 		if (localTurnCountdown && vibeDelay > 0f) {
 			if ((vibeDelay-=Time.deltaTime) <= 0f) {
 				Handheld.Vibrate();

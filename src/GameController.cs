@@ -262,7 +262,7 @@ internal class GameController : MonoBehaviour
 
 	private void updateKardTracking()
 	{
-		if (curScreen != null && curScreen.CreationState > DGSCreationState.PreDrinkardCtrl)
+		if (curScreen != null && curScreen.CreationState > KoreStates.PreDrinkard)
 		{
 			string[] currentRoundRule = (GDM == null) ? null : GDM.CurrentRoundRule;
 			if (currentRoundRule != null)
@@ -270,17 +270,17 @@ internal class GameController : MonoBehaviour
 		}
 
 
-		if (curScreen == null || curScreen.CreationState <= DGSCreationState.PostBuild)
+		if (curScreen == null || curScreen.CreationState <= KoreStates.Drinkard)
 			return;
 
 		if (GDM.RoundIndex >= GDM.RoundCount)
 			return;
 
 
-		// States between PostBuild and Final mean the kard is recalled; a placeholder card shows
-		// the current player until the state reaches Final, when its text is reused and it is
+		// States between Drinkard and TestScore mean the kard is recalled; a placeholder card shows
+		// the current player until the state reaches TestScore, when its text is reused and it is
 		// destroyed.
-		bool isRecalled = curScreen.CreationState < DGSCreationState.Final;
+		bool isRecalled = curScreen.CreationState < KoreStates.TestScore;
 		bool wasRecalled = lastKard != null;
 
 		string titleToSet = RensanixDB.Instance.CurrentTitle;

@@ -22,7 +22,7 @@ internal class MusicToggle
 			// FrameX 0 marks playing, so the icon holds the current state before flipping.
 			flag = (this.Anim.FrameX == 0);
 			this.Anim.FrameX = ((!flag) ? 0 : 1);
-			this.Bgm.MusicState = ((!flag) ? BgmStates.Playing : BgmStates.Muted);
+			this.Bgm.MusicState = ((!flag) ? BgmStates.Playing : BgmStates.Silenced);
 			UnityEngine.PlayerPrefs.SetInt("bgm", (int)this.Bgm.MusicState);
 			UnityEngine.PlayerPrefs.Save();
 		}

@@ -123,9 +123,9 @@ internal class STestController : UnityEngine.MonoBehaviour
 	private void Update()
 	{
 		bool gdmNonNull = GDM != null;
-		// A turn state earlier than Sougen means the turn has moved on, so this minigame tears
+		// A turn state earlier than SobTest means the turn has moved on, so this minigame tears
 		// itself down and restores the banner.
-		if (gdmNonNull && GDM.TurnState < GameDataMgr.TState.Sougen)
+		if (gdmNonNull && GDM.TurnState < KoreStates.SobTest)
 		{
 			Destroy(gameObject);
 			if (IsLocalTurn)

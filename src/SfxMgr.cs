@@ -9,7 +9,7 @@ class SfxMgr : MonoBehaviour {
 	/// </summary>
 	public static SfxMgr Inst { get { return inst != null ? inst : new GameObject( "SfxMgr" ).AddComponent<SfxMgr>(); } }
 
-	public void Play( AudioClip clip, float volume ) {
+	public void Play( AudioClip clip, float volume = 1f ) {
 		aud.PlayOneShot( clip, Mathf.Clamp01( volume ) );
 	}
 

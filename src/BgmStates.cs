@@ -1,0 +1,6 @@
+public enum BgmStates
+{
+	Playing,
+	OnlySobTest,
+	Silenced
+}

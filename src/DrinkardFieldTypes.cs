@@ -1,0 +1,5 @@
+public enum DrinkardFieldTypes
+{
+	Name,
+	Text
+}

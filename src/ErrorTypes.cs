@@ -1,0 +1,8 @@
+public enum ErrorTypes
+{
+	None,
+	NetworkError,
+	NoResponse,
+	FormatError,
+	ServerError
+}

@@ -1,0 +1,8 @@
+public enum FSAStates
+{
+	NeedsReload,
+	Loading,
+	Ready,
+	LoadFailed,
+	Showing
+}

@@ -1,0 +1,5 @@
+public enum InputTypes
+{
+	ConfirmTime,
+	STestVector
+}

@@ -1,0 +1,8 @@
+public enum PropTypes
+{
+	RoundCount,
+	TimeOut,
+	SobTests,
+	DrinkMult,
+	KardPerms
+}

@@ -1,0 +1,13 @@
+public enum StateTypes
+{
+	TurnState,
+	RoundIndex,
+	StateChangeTime,
+	HostTime,
+	PlayerUpdateTime,
+	MsgUpdateTime,
+	PlayerScores,
+	PlayerDrinks,
+	RoundScores,
+	SkipKardPlayers
+}
