@@ -200,6 +200,7 @@ class HostJoinConnect : MonoBehaviour
 			// show error message briefly
 			dc.AlternateText = "Error: " + LastError;
 			yield return new WaitForSeconds(2.25f);
+			dc.AlternateText = null;
 		}
 		else
 		{

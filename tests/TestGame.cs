@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -11,13 +15,62 @@ static class TestGame
 		Debug.Quiet = true;
 		PlayerPrefs.FilePath = null;
 		PlayerPrefs.DeleteAll();
-		foreach (var go in new List<GameObject>(Engine.Objects)) { Object.Destroy(go); }
+		foreach (var go in new List<GameObject>(Engine.Objects)) { UnityEngine.Object.Destroy(go); }
 		Engine.RunFrame(0f);
 		GameDataMgr.Instance = null;
 	}
 
 	public static void Frames(int count, float deltaTime = 0.1f) {
 		for (int i = 0; i < count; i++) { Engine.RunFrame(deltaTime); }
+	}
+
+	static bool registered;
+	static GameServer server;
+
+	// The stand-in game server, started once on a free port.
+	public static GameServer Server {
+		get {
+			if (server == null) {
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				server = new GameServer(port);
+				server.Start();
+			}
+			return server;
+		}
+	}
+
+	// The player's Game scene, its server field pointed at the stand-in server.
+	public static void GameScene() {
+		Reset();
+		if (!registered) { Scenes.Register(); registered = true; }
+		Engine.LoadScene(1);
+		Frames(2);
+		Program.Run("field server-host 127.0.0.1:" + Server.Port);
+	}
+
+	// Frames run quicker than real time while network answers come in real time.
+	public static bool RunUntil(Func<bool> done, float seconds = 20f) {
+		var end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!done()) {
+			if (DateTime.UtcNow > end) { return false; }
+			Engine.RunFrame(.05f);
+			Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	public static T Find<T>() where T : Component {
+		foreach (var go in Engine.Objects) { if (go.activeInHierarchy && go.GetComponent<T>() != null) { return go.GetComponent<T>(); } }
+		return null;
+	}
+
+	public static void Tap(string name) {
+		Assert.True(RunUntil(() => Program.Find(name) != null, 5f), "nothing to tap named " + name);
+		Frames(5, .05f);
+		Program.Run("tap " + name);
 	}
 
 	public static RensanixDB LoadedDeck() {

@@ -67,10 +67,11 @@ namespace UnityEngine
 		public Material sharedMaterial;
 		[System.NonSerialized] Material instance;
 
-		// As the engine does, the first read of material gives this renderer its own copy.
+		// As the engine does, the first read of material gives this renderer its own copy (or a
+		// default material).
 		public Material material {
 			get {
-				if (instance == null && sharedMaterial != null) { sharedMaterial = instance = new Material(sharedMaterial); }
+				if (instance == null) { sharedMaterial = instance = sharedMaterial == null ? new Material((Shader)null) : new Material(sharedMaterial); }
 				return sharedMaterial;
 			}
 			set { sharedMaterial = instance = value; }
@@ -85,7 +86,7 @@ namespace UnityEngine
 				if (text != null) {
 					var lines = (text.text ?? string.Empty).Split('\n');
 					int longest = 0;
-					foreach (var l in lines) { longest = Mathf.Max(longest, l.Length); }
+					foreach (var l in lines) { longest = Mathf.Max(longest, l.TrimEnd('\r').Length); }
 					size = Vector3.Scale(size, new Vector3(longest * text.characterSize * 0.5f, lines.Length * text.characterSize, 0f));
 				}
 				return new Bounds(transform.position, new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));

@@ -52,15 +52,23 @@ namespace UnityEngine
 			var found = new List<GameObject>();
 			var parts = path.Split('/');
 			foreach (var go in objects) {
-				if (go.destroyed || go.name != parts[parts.Length - 1]) { continue; }
+				if (go.destroyed || plainName(go) != parts[parts.Length - 1]) { continue; }
 				var t = go.transform;
 				bool match = true;
-				for (int i = parts.Length - 2; i >= 0 && match; i--) { match = (t = t.parent) != null && t.name == parts[i]; }
+				for (int i = parts.Length - 2; i >= 0 && match; i--) { match = (t = t.parent) != null && plainName(t.gameObject) == parts[i]; }
 				if (match) { found.Add(go); }
 			}
 			return found;
 		}
+		static string plainName(GameObject go) { return go.name.EndsWith("(Clone)") ? go.name.Substring(0, go.name.Length - 7) : go.name; }
 		public static IList<GameObject> Objects { get { return objects.AsReadOnly(); } }
+
+		// Only an active object with an enabled collider can be touched.
+		public static bool Tappable(GameObject go) {
+			if (go.destroyed || !go.activeInHierarchy) { return false; }
+			foreach (var col in go.GetComponents<Collider>()) { if (col.enabled) { return true; } }
+			return false;
+		}
 
 		// A tap reaches the object in the next frame, as a touch on its collider does.
 		public static void Tap(GameObject go) { taps.Add(go); }
@@ -69,8 +77,7 @@ namespace UnityEngine
 			Time.advance(deltaTime);
 			Input.beginFrame();
 			foreach (var go in taps.ToArray()) {
-				var col = go.GetComponent<Collider>();
-				if (go.activeInHierarchy && col != null && col.enabled) { send(go, "OnMouseDown"); }
+				if (Tappable(go)) { send(go, "OnMouseDown"); }
 			}
 			taps.Clear();
 			runStarts();
@@ -112,8 +119,10 @@ namespace UnityEngine
 		}
 
 		// Sends Awake, OnEnable and OnDisable as a subtree's activeInHierarchy changes.
+		// Children wake before their parent, so a parent's Start sees its children started.
 		internal static void RefreshActive(GameObject go) {
 			if (suspended > 0 || !go.live || go.destroyed) { return; }
+			foreach (var child in go.transform.children.ToArray()) { RefreshActive(child.gameObject); }
 			bool active = go.activeInHierarchy;
 			foreach (var c in go.components.ToArray()) {
 				var b = c as Behaviour;
@@ -122,7 +131,6 @@ namespace UnityEngine
 				else if (b.onEnableDone) { SetEnabledState(b, false); }
 			}
 			if (!active) { StopCoroutines(go); }
-			foreach (var child in go.transform.children.ToArray()) { RefreshActive(child.gameObject); }
 		}
 
 		internal static void Activate(Component c) {
@@ -130,6 +138,7 @@ namespace UnityEngine
 			if (b == null || suspended > 0 || !c.gameObject.activeInHierarchy) { return; }
 			if (!b.awoken) {
 				b.awoken = true;
+				Cloner.Normalize(b);
 				call(b, "Awake");
 			}
 			if (b.enabled && !b.onEnableDone && !b.destroyed && b.gameObject.activeInHierarchy) { SetEnabledState(b, true); }

@@ -251,6 +251,18 @@ namespace UnityEngine
 			return copy;
 		}
 
+		// Serialized strings, arrays and lists are never null once the engine has loaded an object.
+		internal static void Normalize(Component c) {
+			for (var type = c.GetType(); type.Assembly != typeof(Object).Assembly; type = type.BaseType) {
+				foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(c) != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) { continue; }
+					if (f.FieldType == typeof(string)) { f.SetValue(c, string.Empty); }
+					else if (f.FieldType.IsArray) { f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0)); }
+					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) { f.SetValue(c, Activator.CreateInstance(f.FieldType)); }
+				}
+			}
+		}
+
 		static void copyFields(object from, object to, Dictionary<Object, Object> map) {
 			for (var type = from.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && type != typeof(Object); type = type.BaseType) {
 				bool engineType = type.Assembly == typeof(Object).Assembly;
