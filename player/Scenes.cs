@@ -3,7 +3,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
 	static Transform prefabs;
 	static Material blank;
@@ -158,9 +158,6 @@ public static class Scenes
 		prefabs = obj("prefabs", null).transform;
 		prefabs.gameObject.SetActive(false);
 		new GameObject("RensanixDB").AddComponent<RensanixDB>();
-		var ads = new GameObject("ads");
-		ads.AddComponent<AmznIntFSAP>().LoadFailureTimeoutSecs = 10f;
-		ads.AddComponent<AmazonAdController>();
 
 		var server = text("server-host", null, string.Empty, 0f, -4.6f, .15f).gameObject;
 		server.AddComponent<InputField>();
@@ -215,6 +212,7 @@ public static class Scenes
 		joinInput.HostWaitMessage = "Joined! Waiting for the host";
 		join.AddComponent<BoxCollider>();
 
+		buildExtras(game);
 		play.HostPrefab = setup;
 		play.JoinPrefab = join;
 		setupPlay.HostPrefab = host;
@@ -415,23 +413,5 @@ public static class Scenes
 		results.TimeBeforeReset = 30f;
 		go.AddComponent<DGameScreen>();
 		return go.GetComponent<DGameScreen>();
-	}
-
-	static DGameScreen testScreen(string name) {
-		var go = prefab(name);
-		go.AddComponent<SlideAnimation>();
-		var ctrl = go.AddComponent<STestController>();
-		var watching = text("watching", go.transform, "Watching {0}", 0f, 4.2f, .25f);
-		ctrl.WatchingPlayerDisplay = watching.GetComponent<Renderer>();
-		ctrl.DrinksDisplayOutput = text("drinks", go.transform, string.Empty, 2f, 4.2f, .2f);
-		var timer = go.AddComponent<STestTimer>();
-		timer.CountdownT0 = 3f;
-		timer.ScoreDelayT1 = 1f;
-		timer.TimeoutT2 = 20f;
-		timer.ScoreDisplay = text("score", go.transform, string.Empty, 0f, 3.4f, .4f);
-		timer.CountdownDisplay = text("countdown", go.transform, string.Empty, 0f, 0f, .8f);
-		timer.CdDigitMinScale = .5f;
-		timer.CdDigitMaxScale = 1f;
-		return go.AddComponent<DGameScreen>();
 	}
 }
