@@ -57,6 +57,12 @@ public static partial class Scenes
 		return tm.gameObject.AddComponent<ButtonController>();
 	}
 
+	static InputField field(string name, Transform parent, float x, float y) {
+		var go = text(name, parent, string.Empty, x, y, .2f).gameObject;
+		go.AddComponent<BoxCollider>();
+		return go.AddComponent<InputField>();
+	}
+
 	static EventWire wire(Component source, Object target, string method, string argument = "") {
 		var w = source.gameObject.AddComponent<EventWire>();
 		w.Source = source;
@@ -83,12 +89,17 @@ public static partial class Scenes
 		dc.TextParams = textParams;
 		text("title", go.transform, string.Empty, 0f, 3f, .4f);
 		wrapped("text", go.transform, string.Empty, 0f, 1.8f, 4.4f);
-		text("tap-msg", go.transform, tap ? "Tap when you're ready." : string.Empty, 0f, -3.2f);
-		text("wait-msg", go.transform, "Waiting for {0}...", 0f, -3.2f);
+		text("tap-msg", go.transform, tap ? "Tap when you're ready." : string.Empty, 0f, -3.2f).gameObject.SetActive(false);
+		text("wait-msg", go.transform, "Waiting for {0}...", 0f, -3.2f).gameObject.SetActive(false);
 		go.AddComponent<SlideAnimation>();
 		var screen = go.AddComponent<T>();
 		if (tap) {
 			screen.CurPlayerInput = button("tap", go.transform, "[ tap here ]", 0f, -2.4f);
+			var tapped = text("tapped", go.transform, "OK!", 0f, -2.4f);
+			tapped.gameObject.AddComponent<SlideAnimation>();
+			tapped.gameObject.AddComponent<SlideOutOnEnable>();
+			tapped.gameObject.SetActive(false);
+			screen.Destroyer = tapped.gameObject;
 		} else {
 			selfTimed(go, 4f);
 		}
@@ -159,15 +170,14 @@ public static partial class Scenes
 		prefabs.gameObject.SetActive(false);
 		new GameObject("RensanixDB").AddComponent<RensanixDB>();
 
-		var server = text("server-host", null, string.Empty, 0f, -4.6f, .15f).gameObject;
-		server.AddComponent<InputField>();
+		var server = field("server-host", null, 0f, -4.6f).gameObject;
 		var settings = server.AddComponent<ServerSettingsInput>();
 		settings.UrlFormat = "http://{0}/d.php";
 		wire(server.GetComponent<InputField>(), settings, "onInputChanged");
 		new GameObject("menus-only").AddComponent<DisableDuringGame>().GobsToDisable = new GameObject[] { server };
 
 		buildDrinkMenu();
-		var game = buildGameController();
+		var game = buildGameController(true);
 
 		// The menus: title and Play menu, host setup, host screen, join screen.
 		var playMenu = prefab("PlayMenu");
@@ -183,17 +193,15 @@ public static partial class Scenes
 		button("join", playMenu.transform, "Join a game", 0f, -.5f);
 		button("offline", playMenu.transform, "Play on this phone", 0f, -1.5f);
 
-		var setup = prefab("HostSetup");
-		var setupMenu = setup.AddComponent<HostSetupMenu>();
-		text("title", setup.transform, "New game", 0f, 4f, .4f);
-		setupMenu.RoundsMCC = choices(setup.transform, "rounds", "Rounds", 3f, false, "1", "2", "3", "5", "8");
-		setupMenu.TimeoutMCC = choices(setup.transform, "timeout", "Timeout (seconds)", 1.7f, false, "15", "30", "60", "120");
-		setupMenu.STestMCC = choices(setup.transform, "tests", "Sobriety tests", .4f, true, "walk", "nose", "light");
-		setupMenu.DrinkMultMCC = choices(setup.transform, "drinks", "Drink multiple", -.9f, false, "1", "2", "3");
-		setupMenu.CloneOnGoBack = playMenu;
-		setup.AddComponent<SlideAnimation>();
+		var setup = setupMenu("HostSetup", "New game", playMenu);
 		var setupPlay = setup.AddComponent<PlayMenuController>();
 		button("host", setup.transform, "Start hosting", 0f, -2.4f);
+
+		var offline = setupMenu("OfflineSetup", "Play on this phone", playMenu);
+		var starter = offline.AddComponent<OfflineGameStarter>();
+		starter.InstWhenStarted = buildGameController(false);
+		starter.PlayersMCC = choices(offline.transform, "players", "Players on this phone", -2.2f, false, "2", "3", "4", "5", "6");
+		starter.StartButton = button("start", offline.transform, "Start the game", 0f, -3.4f);
 
 		var host = prefab("HostScreen");
 		var hostConn = connectScreen(host, game, true, "Your Drinkode", "Tell the others to join with this kode.");
@@ -215,8 +223,23 @@ public static partial class Scenes
 		buildExtras(game);
 		play.HostPrefab = setup;
 		play.JoinPrefab = join;
+		play.OfflinePrefab = offline;
 		setupPlay.HostPrefab = host;
 		Object.Instantiate(playMenu);
+	}
+
+	// HostSetupMenu's choices, kept in prefs; Escape goes back to the Play menu.
+	static GameObject setupMenu(string name, string title, GameObject back) {
+		var go = prefab(name);
+		var menu = go.AddComponent<HostSetupMenu>();
+		text("title", go.transform, title, 0f, 4f, .4f);
+		menu.RoundsMCC = choices(go.transform, "rounds", "Rounds", 3f, false, "1", "2", "3", "5", "8");
+		menu.TimeoutMCC = choices(go.transform, "timeout", "Timeout (seconds)", 1.7f, false, "15", "30", "60", "120");
+		menu.STestMCC = choices(go.transform, "tests", "Sobriety tests", .4f, true, "walk", "nose", "light");
+		menu.DrinkMultMCC = choices(go.transform, "drinks", "Drink multiple", -.9f, false, "1", "2", "3");
+		menu.CloneOnGoBack = back;
+		go.AddComponent<SlideAnimation>();
+		return go;
 	}
 
 	static MultipleChoiceController choices(Transform parent, string name, string label, float y, bool multi, params string[] values) {
@@ -240,8 +263,8 @@ public static partial class Scenes
 		text("title", go.transform, string.Empty, 0f, 3f, .4f);
 		wrapped("text", go.transform, string.Empty, 0f, 2f, 4.4f);
 		text("kode", go.transform, string.Empty, 0f, .5f, .6f);
-		text("tap-msg", go.transform, "Tap to start the game", 0f, -2.5f);
-		text("wait-msg", go.transform, "Waiting for {0}", 0f, -2.5f);
+		text("tap-msg", go.transform, "Tap to start the game", 0f, -2.5f).gameObject.SetActive(false);
+		text("wait-msg", go.transform, "Waiting for {0}", 0f, -2.5f).gameObject.SetActive(false);
 		go.AddComponent<SlideAnimation>();
 		var conn = go.AddComponent<HostJoinConnect>();
 		conn.IsHost = isHost;
@@ -252,6 +275,7 @@ public static partial class Scenes
 	static void buildDrinkMenu() {
 		var root = obj("drink-menu", null, -2f, -3.8f);
 		var menu = root.AddComponent<DrinkScreenMethods>();
+		menu.HideOffline = false;
 		menu.HitboxSmall = root.AddComponent<BoxCollider>();
 		menu.HitboxLarge = root.AddComponent<BoxCollider>();
 		text("drink-icon", root.transform, "drinks", 0f, 0f, .2f);
@@ -282,13 +306,20 @@ public static partial class Scenes
 		return timer;
 	}
 
-	static GameController buildGameController() {
-		var go = prefab("Game");
+	// The game-controller prefab; played on one phone, it has no sync manager.
+	static GameController buildGameController(bool online) {
+		var go = prefab(online ? "Game" : "OfflineGame");
 		var gc = go.AddComponent<GameController>();
 		go.AddComponent<NetTimeMgr>();
-		var sync = go.AddComponent<GameSyncHttp>();
-		sync.UpdateInterval = .25f;
-		sync.RequestTimeout = 5f;
+		if (online) {
+			var sync = go.AddComponent<GameSyncHttp>();
+			sync.UpdateInterval = .25f;
+			sync.RequestTimeout = 5f;
+		}
+		var quit = button("quit", go.transform, "Quit", 2.4f, 4.7f);
+		var quitCtrl = quit.gameObject.AddComponent<QuitController>();
+		quitCtrl.enabled = false;
+		wire(quit, quitCtrl, "set_enabled", "true");
 		gc.HostRate = .5f;
 		gc.MultiMsgDelay = 1.5f;
 
@@ -309,6 +340,7 @@ public static partial class Scenes
 		hudCtrl.MaxRoundSpacing = 2f;
 		hudCtrl.RoundDigitOffset = new Vector2(1.3f, 0f);
 		hudCtrl.TurnTickOffset = new Vector2(1.5f, 0f);
+		hudCtrl.NameChangePrefab = nameChanger();
 		gc.HudPrefab = hudCtrl;
 
 		gc.NotMyTurnDisplay = text("not-my-turn", prefabs, "Not your turn: watch the screen.", 0f, -4f, .2f).gameObject;
@@ -328,6 +360,11 @@ public static partial class Scenes
 		var drinkard = prefab("Drinkard");
 		drinkard.AddComponent<SlideAnimation>();
 		kard(drinkard, 12f);
+		var skip = quad("skip", drinkard.transform, -1.8f, -1.6f, .5f, .5f).gameObject;
+		skip.AddComponent<BoxCollider>();
+		skip.AddComponent<UVAnimationFrame>().FrameRows = 4;
+		text("skippers", skip.transform, string.Empty, 0f, 0f, .2f);
+		skip.AddComponent<KardSkipController>();
 		screens[(int)KoreStates.Drinkard] = drinkard.AddComponent<DGameScreen>();
 		screens[(int)KoreStates.Drinks] = dialog<DGameScreen>("Drinks", "Drinks!", "Drink what the kard says, {0}, and count your drinks in the drink menu.", false, "CPID");
 		var preTest = dialog<DGameScreen>("PreSobTest", "Sobriety test", "{0}, get ready for your sobriety test.", true, "CPID");
@@ -352,6 +389,24 @@ public static partial class Scenes
 		gc.ClientStateUpdateTimes = new float[10];
 		for (int i = 0; i < 10; i++) { gc.ClientStateUpdateTimes[i] = .25f; }
 		return gc;
+	}
+
+	// The HUD's name-change panel: rename, send a message, cancel, or give up.
+	static GameObject nameChanger() {
+		var go = prefab("NameChange");
+		var panel = obj("panel", go.transform);
+		panel.AddComponent<SlideAnimation>();
+		var names = go.AddComponent<NameInputController>();
+		text("name-label", panel.transform, "Your name", 0f, 2.4f, .2f);
+		names.NameInputField = field("name-field", panel.transform, 0f, 2f);
+		wire(names.NameInputField, names, "onTextValidate");
+		wire(button("confirm-name", panel.transform, "Change name", 0f, 1.4f), names, "onChangeConfirm");
+		text("message-label", panel.transform, "Message to the others", 0f, .6f, .2f);
+		names.MessageInputField = field("message-field", panel.transform, 0f, .2f);
+		wire(button("send-message", panel.transform, "Send", 0f, -.4f), names, "onConfirmMessage");
+		wire(button("penalize", panel.transform, "I've had enough", 0f, -1.2f), names, "OnSelfPenalize");
+		wire(button("cancel", panel.transform, "Cancel", 0f, -2f), names, "onCancel");
+		return go;
 	}
 
 	static GameObject howto(DGameScreen screen, string name, string body) {

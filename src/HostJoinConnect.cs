@@ -73,13 +73,8 @@ class HostJoinConnect : MonoBehaviour
 				int tOut = HostSetupMenu.TimeoutSecs > 0 ? HostSetupMenu.TimeoutSecs : 54;
 				int dMul = HostSetupMenu.DrinkMultiple;
 
-				// sobriety tests
-				byte sTests = 0;
-				// Tests are packed as bit flags: walk line 1, touch nose 2, follow lights 4, so
-				// all three selected sends ST 7.
-				if (HostSetupMenu.STestWalkLine) sTests |= 0x1;
-				if (HostSetupMenu.STestTouchNose) sTests |= 0x2;
-				if (HostSetupMenu.STestFollowLights) sTests |= 0x4;
+				// sobriety tests, as bit flags, so all three selected sends ST 7.
+				byte sTests = HostSetupMenu.STestBits;
 
 				// json kard perms
 				string kpJson = RensanixDB.BuildGameRules(rndCt);

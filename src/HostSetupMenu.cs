@@ -22,6 +22,11 @@ public class HostSetupMenu : MonoBehaviour
 	public static bool 		STestTouchNose  { get; private set; }
 	public static bool 		STestFollowLights  { get; private set; }
 
+	/// <summary>
+	/// The chosen sobriety tests as bit flags: walk line 1, touch nose 2, follow lights 4.
+	/// </summary>
+	public static byte		STestBits { get { return (byte)((STestWalkLine ? 0x1 : 0) | (STestTouchNose ? 0x2 : 0) | (STestFollowLights ? 0x4 : 0)); } }
+
 
 
 	/// <summary>

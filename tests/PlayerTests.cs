@@ -7,28 +7,20 @@ public class PlayerTests
 {
 	public PlayerTests() { TestGame.GameScene(); }
 
-	static HostJoinConnect hostScreen() {
-		TestGame.Tap("host");
-		TestGame.Tap("HostSetup/host");
-		HostJoinConnect conn = null;
-		Assert.True(TestGame.RunUntil(() => (conn = TestGame.Find<HostJoinConnect>()) != null && conn.Connected));
-		return conn;
-	}
-
 	[Fact]
 	public void HostGetsAKodeAndSeesJoiners() {
-		var conn = hostScreen();
+		var conn = TestGame.HostScreen();
 		Assert.True(conn.IsHost);
 		Assert.Equal(conn.Kode, GameDataMgr.Instance.Kode);
 		Assert.Equal("Player1", GameDataMgr.Instance.PlayerId);
-		Assert.Contains("\"O\"", TestGame.Server.Handle(new Dictionary<string, string> { { "j", conn.Kode } }));
+		Assert.Contains("\"O\"", TestGame.Post("j", conn.Kode));
 		Assert.True(TestGame.RunUntil(() => GameDataMgr.Instance.Players.Count == 2));
 		Assert.Contains("HostScreen/kode (", Program.Screen());
 	}
 
 	[Fact]
 	public void JoinShowsTheServersErrorThenWaitsForTheHost() {
-		string answer = TestGame.Server.Handle(new Dictionary<string, string> { { "new", "{\"RC\":1,\"TO\":30,\"ST\":1,\"DM\":1,\"KP\":\"a:b\"}" } });
+		string answer = TestGame.Post("new", "{\"RC\":1,\"TO\":30,\"ST\":1,\"DM\":1,\"KP\":\"a:b\"}");
 		string kode = answer.Substring(answer.IndexOf("\"kode\":\"") + 8, 4);
 		TestGame.Tap("join");
 		HostJoinConnect conn = null;
@@ -58,7 +50,7 @@ public class PlayerTests
 			if (line.StartsWith("BUILDSCREEN state=")) { built.Add(line.Substring(18, line.IndexOf(',') - 18)); }
 		};
 		try {
-			hostScreen();
+			TestGame.HostScreen();
 			TestGame.Tap("HostScreen");
 			Assert.True(TestGame.RunUntil(() => {
 				if (Program.Find("tap") != null) { Program.Run("tap tap"); }

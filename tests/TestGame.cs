@@ -52,14 +52,30 @@ static class TestGame
 	}
 
 	// Frames run quicker than real time while network answers come in real time.
-	public static bool RunUntil(Func<bool> done, float seconds = 20f) {
+	public static bool RunUntil(Func<bool> done, float seconds = 20f, float deltaTime = .05f) {
 		var end = DateTime.UtcNow.AddSeconds(seconds);
 		while (!done()) {
 			if (DateTime.UtcNow > end) { return false; }
-			Engine.RunFrame(.05f);
+			Engine.RunFrame(deltaTime);
 			Thread.Sleep(2);
 		}
 		return true;
+	}
+
+	// A request to the stand-in server from a phone that is not this one.
+	public static string Post(params string[] fields) {
+		var form = new Dictionary<string, string>();
+		for (int i = 0; i < fields.Length; i += 2) { form[fields[i]] = fields[i + 1]; }
+		return Server.Handle(form);
+	}
+
+	// From the Play menu through the host setup to a hosted game's lobby.
+	public static HostJoinConnect HostScreen() {
+		Tap("host");
+		Tap("HostSetup/host");
+		HostJoinConnect conn = null;
+		Assert.True(RunUntil(() => (conn = Find<HostJoinConnect>()) != null && conn.Connected));
+		return conn;
 	}
 
 	public static T Find<T>() where T : Component {
