@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json;
 using Xunit;
 
@@ -12,17 +11,11 @@ public class GameServerProtocolTests : IDisposable {
 	readonly HttpClient http = new HttpClient();
 
 	public GameServerProtocolTests() {
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		server = new GameServer(port);
-		server.Start();
+		server = TestGame.Server;
 	}
 
 	public void Dispose() {
 		http.Dispose();
-		server.Stop();
 	}
 
 	JsonElement post(params string[] fields) {
