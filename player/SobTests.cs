@@ -34,14 +34,16 @@ public static partial class Scenes
 		walk.WalkMan.FrameColumns = 4;
 		walk.WalkMan.FrameRows = 2;
 		walk.DrunkMod = drunk(walk.WalkMan.gameObject);
-		walk.StartingOffset = .25f;
-		walk.InputSpeedMult = 2.5f;
+		// Further than Drag/Inertia (.3) off the line the walker drifts away and slows down, so
+		// left alone it ends at the edge and times out.
+		walk.StartingOffset = .35f;
+		walk.InputSpeedMult = 1.2f;
 		walk.CenterOffset = .25f;
 		walk.PerfectSpeed = .2f;
 		walk.SlowestSpeed = .02f;
 		walk.SpeedExpon = 2;
-		walk.DragConst = .5f;
-		walk.InertiaConst = .6f;
+		walk.DragConst = .3f;
+		walk.InertiaConst = 1f;
 		walk.VelDisplAngle = 30f;
 		walk.WalkingFpsMin = 2f;
 		walk.WalkingFpsMax = 8f;
