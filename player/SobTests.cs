@@ -37,7 +37,7 @@ public static partial class Scenes
 		// Further than Drag/Inertia (.3) off the line the walker drifts away and slows down, so
 		// left alone it ends at the edge and times out.
 		walk.StartingOffset = .35f;
-		walk.InputSpeedMult = 1.2f;
+		walk.InputSpeedMult = 1.6f;
 		walk.CenterOffset = .25f;
 		walk.PerfectSpeed = .2f;
 		walk.SlowestSpeed = .02f;
