@@ -54,11 +54,11 @@ public static partial class Scenes
 		input.ArrowDown = quad("arrow-down", root, 1.6f, -1f, .4f, .6f).gameObject;
 	}
 
-	// Noses drift; a drag pushes them all, a tap on the test clears the one on the target. The
-	// input sits on a child, so it runs after DGameScreen: its early "done" write to slot 1 is
-	// then replaced by the timer's sync, score included, before the screen counts as done.
+	// Noses drift; a drag pushes them all, a tap on the test ("touch") clears the one on the
+	// target. The input sits on a child, so it runs after DGameScreen: its early "done" write to
+	// slot 1 is then replaced by the timer's sync, score included, before the screen is done.
 	static void touchNose(Transform root) {
-		var input = obj("touch", root).AddComponent<STNoseInput>();
+		var input = quad("touch", root, 0f, 0f, 5.6f, 10f).gameObject.AddComponent<STNoseInput>();
 		input.ForceMultiple = 12f;
 		input.DrunkifyMultiple = 1f;
 		input.SwipeMultiplier = .04f;
