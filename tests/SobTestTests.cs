@@ -68,6 +68,7 @@ public class SobTestTests
 		Program.Run("tap touch");
 		Assert.True(nose.ShowOnMistake.activeSelf);
 		TestGame.Frames(11, .2f);
+		Assert.False(nose.ShowOnMistake.activeSelf);
 		Vector2 target = nose.TargetQuad.transform.position;
 		for (int i = 0; i < 100 && !timer.TimingComplete; i++) {
 			if (nose.ShowOnTarget.activeSelf) {
