@@ -67,8 +67,10 @@ namespace GoogleMobileAds.Android {
 
 		public void LoadAd(AdRequest request) {
 			PlaceholderAd.After(PlaceholderAd.LoadMillis, () => {
-				if (!destroyed)
-					listener.FireAdLoaded();
+				if (destroyed)
+					return;
+				UnityEngine.Debug.Log("AdMob placeholder banner loaded and shown (" + adUnitId + ").");
+				listener.FireAdLoaded();
 			});
 		}
 
