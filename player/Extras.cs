@@ -28,7 +28,7 @@ public static partial class Scenes
 		var bgm = obj("bgm", null).AddComponent<BgmController>();
 		bgm.VolFadeMult = .5f;
 		track("theme", bgm.transform, 90f, true);
-		track("sobtest", bgm.transform, 10f, false);
+		track("sobtest", bgm.transform, 20f, false);
 		// The music icon: frame 0 playing, frame 1 silenced; each tap enables the toggle for one frame.
 		var icon = quad("music", bgm.transform, 2.5f, 4.7f, .4f, .4f).gameObject;
 		icon.AddComponent<BoxCollider>();

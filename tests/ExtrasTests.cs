@@ -29,7 +29,7 @@ public class ExtrasTests
 		Assert.True(track("sobtest").isPlaying);
 		Assert.False(track("theme").isPlaying);
 		gdm.AdvanceTurnState(t += 1000);
-		TestGame.Frames(140);
+		TestGame.Frames(240);
 		Assert.False(track("sobtest").isPlaying);
 		Assert.True(track("theme").isPlaying);
 		Assert.Equal(1f, track("theme").volume);
