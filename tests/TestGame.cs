@@ -13,7 +13,6 @@ static class TestGame
 {
 	public static void Reset() {
 		Debug.Quiet = true;
-		WWW.LoopbackOnly = true;
 		PlayerPrefs.FilePath = null;
 		PlayerPrefs.DeleteAll();
 		foreach (var go in new List<GameObject>(Engine.Objects)) { UnityEngine.Object.Destroy(go); }

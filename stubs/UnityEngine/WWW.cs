@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient.
+// Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient, to this machine.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -15,8 +15,6 @@ namespace UnityEngine
 	public sealed class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-		// Set by tests: a request to any host but this machine fails as with no network.
-		public static bool LoopbackOnly;
 		readonly Task task;
 		public string url { get; private set; }
 		public string text { get; private set; }
@@ -34,7 +32,8 @@ namespace UnityEngine
 
 		async Task run(WWWForm form) {
 			try {
-				if (LoopbackOnly && !new Uri(url).IsLoopback) { throw new HttpRequestException("No network: " + new Uri(url).Host + " is not loopback"); }
+				// Only this machine is reached: another host fails as with no network.
+				if (!new Uri(url).IsLoopback) { throw new HttpRequestException("No network: " + new Uri(url).Host + " is not loopback"); }
 				var response = form == null
 					? await client.GetAsync(url).ConfigureAwait(false)
 					: await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
