@@ -96,10 +96,7 @@ public class ExtrasTests
 
 	[Fact]
 	public void DebugOverlaysFollowTheHostedGame() {
-		TestGame.Tap("host");
-		TestGame.Tap("HostSetup/host");
-		HostJoinConnect conn = null;
-		Assert.True(TestGame.RunUntil(() => (conn = TestGame.Find<HostJoinConnect>()) != null && conn.Connected));
+		var conn = TestGame.HostScreen();
 		var overlay = TestGame.Find<GdmDebugOutput>().transform.Find("text").GetComponent<TextMesh>();
 		Assert.Equal(string.Empty, overlay.text);
 		TestGame.Tap("debug");
