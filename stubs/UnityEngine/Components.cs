@@ -76,7 +76,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = instance = value; }
 		}
-		public Material[] materials { get { return new Material[] { material }; } }
 
 		// A text's size follows its lines and characterSize; a mesh is a unit quad scaled.
 		public Bounds bounds {
@@ -112,27 +111,16 @@ namespace UnityEngine
 
 	public sealed class BoxCollider : Collider { }
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
 	public sealed class Rigidbody : Component
 	{
 		public Vector3 velocity;
 		public float mass = 1f, drag;
-		public bool isKinematic;
 		[System.NonSerialized] Vector3 force;
 
-		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-		public void AddForce(Vector3 f, ForceMode mode) {
-			if (mode == ForceMode.Impulse || mode == ForceMode.VelocityChange) {
-				velocity += mode == ForceMode.Impulse ? f / mass : f;
-			} else {
-				force += mode == ForceMode.Force ? f / mass : f;
-			}
-		}
+		public void AddForce(Vector3 f) { force += f / mass; }
 
 		// Simple physics: forces change the velocity, the velocity moves the transform.
 		internal void step(float dt) {
-			if (isKinematic) { force = Vector3.zero; return; }
 			velocity += force * dt;
 			force = Vector3.zero;
 			velocity *= Mathf.Clamp01(1f - drag * dt);
@@ -161,7 +149,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop, playOnAwake = true;
 		[System.NonSerialized] float startTime = -1f, pausedAt = -1f;
 
 		public bool isPlaying {
@@ -174,7 +162,7 @@ namespace UnityEngine
 		public void PlayDelayed(float delay) {
 			if (pausedAt >= 0 && delay == 0f) { startTime += Time.time - pausedAt; } else { startTime = Time.time + delay; }
 			pausedAt = -1f;
-			Debug.Log("Audio: " + name + " plays " + (clip == null ? "nothing" : clip.name) + (mute ? " (muted)" : string.Empty) + ", volume " + volume);
+			Debug.Log("Audio: " + name + " plays " + (clip == null ? "nothing" : clip.name) + ", volume " + volume);
 		}
 		public void Pause() { if (isPlaying) { pausedAt = Time.time; } }
 		public void Stop() { startTime = pausedAt = -1f; }

@@ -26,16 +26,15 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), queued = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), queued = new HashSet<KeyCode>();
 		static bool mouseHeld;
 		public static List<Touch> Touches = new List<Touch>();
 		public static Vector3 mousePosition;
 		public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
 		public static bool mousePresent = true;
 
-		// Feed: a key pressed for the next frame, held or released, and the mouse button.
+		// Feed: a key pressed for the next frame, and the mouse button.
 		public static void PressKey(KeyCode key) { queued.Add(key); }
-		public static void HoldKey(KeyCode key, bool hold) { if (hold) { held.Add(key); } else { held.Remove(key); } }
 		public static void SetMouseButton(bool pressed) { mouseHeld = pressed; }
 
 		internal static void beginFrame() {
@@ -46,7 +45,7 @@ namespace UnityEngine
 		internal static void endFrame() { down.Clear(); }
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key) || held.Contains(key); }
+		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 		public static int touchCount { get { return Touches.Count; } }
 		public static Touch GetTouch(int index) { return Touches[index]; }

@@ -115,11 +115,9 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static bool isPlaying = true;
 		public static event Action Quitting;
 		public static int loadedLevel { get { return Engine.activeScene; } }
 		public static void LoadLevel(int index) { Engine.RequestLoad(index); }
-		public static void LoadLevel(string name) { Engine.RequestLoad(Engine.SceneIndex(name)); }
 		public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
 		public static void Quit() {
 			Debug.Log("Application.Quit");
@@ -145,7 +143,6 @@ namespace UnityEngine.SceneManagement
 	{
 		public static Scene GetActiveScene() { return new Scene { buildIndex = Engine.activeScene }; }
 		public static void LoadScene(int sceneBuildIndex) { Engine.RequestLoad(sceneBuildIndex); }
-		public static void LoadScene(string sceneName) { Engine.RequestLoad(Engine.SceneIndex(sceneName)); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) {
 			return Engine.pendingLoad = new AsyncOperation { sceneIndex = Engine.SceneIndex(sceneName) };
 		}
