@@ -81,7 +81,7 @@ public static partial class Scenes
 
 	// A state screen that shows a dialog: a tap target for the current player, or its own
 	// slide in and out when nobody needs to tap.
-	static T dialog<T>(string name, string title, string body, bool tap, params string[] textParams) where T : DGameScreen {
+	static DGameScreen dialog(string name, string title, string body, bool tap, params string[] textParams) {
 		var go = prefab(name);
 		var dc = go.AddComponent<DialogController>();
 		dc.Title = title;
@@ -92,7 +92,7 @@ public static partial class Scenes
 		text("tap-msg", go.transform, tap ? "Tap when you're ready." : string.Empty, 0f, -3.2f).gameObject.SetActive(false);
 		text("wait-msg", go.transform, "Waiting for {0}...", 0f, -3.2f).gameObject.SetActive(false);
 		go.AddComponent<SlideAnimation>();
-		var screen = go.AddComponent<T>();
+		var screen = go.AddComponent<DGameScreen>();
 		if (tap) {
 			screen.CurPlayerInput = button("tap", go.transform, "[ tap here ]", 0f, -2.4f);
 			var tapped = text("tapped", go.transform, "OK!", 0f, -2.4f);
@@ -356,7 +356,7 @@ public static partial class Scenes
 
 		var screens = new DGameScreen[10];
 		screens[(int)KoreStates.RoundDisplay] = roundScreen();
-		screens[(int)KoreStates.PreDrinkard] = dialog<DGameScreen>("PreDrinkard", "Next kard", "It's {0}'s turn to draw a kard.", true, "CPID");
+		screens[(int)KoreStates.PreDrinkard] = dialog("PreDrinkard", "Next kard", "It's {0}'s turn to draw a kard.", true, "CPID");
 		var drinkard = prefab("Drinkard");
 		drinkard.AddComponent<SlideAnimation>();
 		kard(drinkard, 12f);
@@ -366,8 +366,8 @@ public static partial class Scenes
 		text("skippers", skip.transform, string.Empty, 0f, 0f, .2f);
 		skip.AddComponent<KardSkipController>();
 		screens[(int)KoreStates.Drinkard] = drinkard.AddComponent<DGameScreen>();
-		screens[(int)KoreStates.Drinks] = dialog<DGameScreen>("Drinks", "Drinks!", "Drink what the kard says, {0}, and count your drinks in the drink menu.", false, "CPID");
-		var preTest = dialog<DGameScreen>("PreSobTest", "Sobriety test", "{0}, get ready for your sobriety test.", true, "CPID");
+		screens[(int)KoreStates.Drinks] = dialog("Drinks", "Drinks!", "Drink what the kard says, {0}, and count your drinks in the drink menu.", false, "CPID");
+		var preTest = dialog("PreSobTest", "Sobriety test", "{0}, get ready for your sobriety test.", true, "CPID");
 		var selector = preTest.gameObject.AddComponent<PreSTestSelector>();
 		selector.ActivateByTestIndex = new GameObject[] {
 			howto(preTest, "howto-walk", "Walk the line: hold above or below the middle to keep the walker on the line."),
@@ -375,14 +375,14 @@ public static partial class Scenes
 			howto(preTest, "howto-lights", "Follow the lights: keep your finger on each light as it moves.")
 		};
 		screens[(int)KoreStates.PreSobTest] = preTest;
-		var score = dialog<DGameScreen>("TestScore", "{0}'s score", "Next up: {1}.", false);
+		var score = dialog("TestScore", "{0}'s score", "Next up: {1}.", false);
 		text("total", score.transform, string.Empty, 0f, .5f, .4f);
 		text("prev-scores", score.transform, string.Empty, 0f, -.6f, .2f);
 		wrapped("outro", score.transform, string.Empty, 0f, -1.6f, 4.4f);
 		score.gameObject.AddComponent<ResultWriter>().EndOfGameOutroText = "That was the last test. Let's see who held it together!";
 		screens[(int)KoreStates.TestScore] = score;
-		screens[(int)KoreStates.EvaluatingOutcomes] = dialog<DGameScreen>("EvaluatingOutcomes", "Counting up", "Adding up the scores...", false);
-		screens[(int)KoreStates.PreGameWon] = dialog<DGameScreen>("PreGameWon", "And the winner is...", string.Empty, false);
+		screens[(int)KoreStates.EvaluatingOutcomes] = dialog("EvaluatingOutcomes", "Counting up", "Adding up the scores...", false);
+		screens[(int)KoreStates.PreGameWon] = dialog("PreGameWon", "And the winner is...", string.Empty, false);
 		screens[(int)KoreStates.FinalResults] = finalScreen();
 		gc.StateScreens = screens;
 		gc.RoundSpecificScreens = new DGameScreen[] { testScreen("walk-test"), testScreen("nose-test"), testScreen("lights-test") };
