@@ -21,7 +21,6 @@ namespace UnityEngine
 
 		// The scenes in build order; a builder makes the scene's objects with new GameObject().
 		public static void AddScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
-		internal static int SceneCount { get { return scenes.Count; } }
 		internal static string SceneName(int index) { return scenes[index].Key; }
 		internal static int SceneIndex(string name) {
 			for (int i = 0; i < scenes.Count; i++) { if (scenes[i].Key == name) { return i; } }
@@ -30,10 +29,10 @@ namespace UnityEngine
 		internal static void RequestLoad(int index) { loading = index; }
 
 		// Runs a builder as a scene load does: the objects it makes wake only once it returns.
-		public static void Build(Action build) {
+		static void build(Action builder) {
 			suspended++;
 			var before = objects.Count;
-			try { build(); } finally { suspended--; }
+			try { builder(); } finally { suspended--; }
 			foreach (var go in objects.GetRange(before, objects.Count - before)) {
 				if (go.transform.parent == null) { RefreshActive(go); }
 			}
@@ -44,7 +43,7 @@ namespace UnityEngine
 				if (!go.destroyed && go.transform.parent == null && !go.dontDestroy) { destroyNow(go); }
 			}
 			activeScene = index;
-			Build(scenes[index].Value);
+			build(scenes[index].Value);
 		}
 
 		// Every live object with this name (or a path PARENT/NAME ending in it).
