@@ -9,15 +9,7 @@ namespace GoogleMobileAds.Api {
 	public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
 
 	public class AdSize {
-		public static readonly AdSize Banner = new AdSize(320, 50);
-
-		public int Width { get; private set; }
-		public int Height { get; private set; }
-
-		public AdSize(int width, int height) {
-			Width = width;
-			Height = height;
-		}
+		public static readonly AdSize Banner = new AdSize();
 	}
 
 	public class AdRequest {
@@ -57,13 +49,9 @@ namespace GoogleMobileAds.Api {
 		void IAdListener.FireAdLeftApplication() { AdLeftApplication?.Invoke(this, EventArgs.Empty); }
 	}
 
+	// The game listens to no banner event, so the banner's client reports to nobody.
 	public class BannerView : IAdListener {
 		IGoogleMobileAdsBannerClient client;
-
-		public event EventHandler<EventArgs> AdLoaded;
-		public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
-		public event EventHandler<EventArgs> AdClosing;
-		public event EventHandler<EventArgs> AdLeftApplication;
 
 		public BannerView(string adUnitId, AdSize adSize, AdPosition position) {
 			client = GoogleMobileAdsClientFactory.GetGoogleMobileAdsBannerClient(this);
@@ -75,9 +63,9 @@ namespace GoogleMobileAds.Api {
 		public void Hide() { client.HideBannerView(); }
 		public void Destroy() { client.DestroyBannerView(); }
 
-		void IAdListener.FireAdLoaded() { AdLoaded?.Invoke(this, EventArgs.Empty); }
-		void IAdListener.FireAdFailedToLoad(string message) { AdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = message }); }
-		void IAdListener.FireAdClosing() { AdClosing?.Invoke(this, EventArgs.Empty); }
-		void IAdListener.FireAdLeftApplication() { AdLeftApplication?.Invoke(this, EventArgs.Empty); }
+		void IAdListener.FireAdLoaded() { }
+		void IAdListener.FireAdFailedToLoad(string message) { }
+		void IAdListener.FireAdClosing() { }
+		void IAdListener.FireAdLeftApplication() { }
 	}
 }
