@@ -22,7 +22,7 @@ public class OfflineTests
 				Program.Run("tap tap");
 			}
 			return GameDataMgr.Instance == null || GameDataMgr.Instance.TurnState == KoreStates.FinalResults;
-		}, 60f));
+		}, 60f, .2f));
 		Assert.Equal(new[] { "Player1:PreDrinkard", "Player1:PreSobTest", "Player2:PreDrinkard", "Player2:PreSobTest", "Player3:PreDrinkard", "Player3:PreSobTest" }, turns.GetRange(0, 6));
 		Assert.Equal(3 * 2 * 2 + 3, turns.Count);
 	}

@@ -55,7 +55,7 @@ public class PlayerTests
 			Assert.True(TestGame.RunUntil(() => {
 				if (Program.Find("tap") != null) { Program.Run("tap tap"); }
 				return entered.Contains("FinalResults") && Program.Find("PlayMenu/host") != null;
-			}, 60f));
+			}, 60f, .2f));
 		} finally {
 			Debug.Listener = null;
 		}

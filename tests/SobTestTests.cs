@@ -14,10 +14,7 @@ public class SobTestTests
 	static STestTimer hostTo(string test) {
 		PlayerPrefs.SetString("rounds", "1");
 		PlayerPrefs.SetString("tests", test);
-		TestGame.Tap("host");
-		TestGame.Tap("HostSetup/host");
-		HostJoinConnect conn = null;
-		Assert.True(TestGame.RunUntil(() => (conn = TestGame.Find<HostJoinConnect>()) != null && conn.Connected));
+		TestGame.HostScreen();
 		TestGame.Tap("HostScreen");
 		STestTimer timer = null;
 		Assert.True(TestGame.RunUntil(() => {
