@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public sealed class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main { get { var all = allCameras; return all.Length > 0 ? all[0] : null; } }
@@ -29,15 +28,9 @@ namespace UnityEngine
 		}
 	}
 
-	public class Texture : Object
-	{
-		public int width, height;
-	}
+	public class Texture : Object { }
 
-	public sealed class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public sealed class Texture2D : Texture { }
 
 	public sealed class Shader : Object
 	{

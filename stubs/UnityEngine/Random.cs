@@ -1,9 +1,7 @@
 // Part of the stand-in for the Unity engine: UnityEngine.Random, backed by System.Random.
 namespace UnityEngine {
 	public static class Random {
-		static System.Random rng = new System.Random();
-
-		public static void InitState(int seed) { rng = new System.Random(seed); }
+		static readonly System.Random rng = new System.Random();
 
 		// 0 to 1, both included.
 		public static float value { get { return (float)(rng.Next(0x1000001) / (double)0x1000000); } }

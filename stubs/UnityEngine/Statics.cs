@@ -90,7 +90,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static T Load<T>(string path) where T : Object {
-			if (typeof(T) == typeof(Texture2D)) { return (T)(Object)new Texture2D(4, 4) { name = path }; }
+			if (typeof(T) == typeof(Texture2D)) { return (T)(Object)new Texture2D { name = path }; }
 			string dir = Path.Combine(AppContext.BaseDirectory, "Resources");
 			foreach (var file in new string[] { path, path + ".json", path + ".txt", path + ".bytes" }) {
 				var full = Path.Combine(dir, file);
@@ -102,7 +102,6 @@ namespace UnityEngine
 
 	public static class SleepTimeout
 	{
-		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;
 	}
 
