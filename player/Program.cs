@@ -12,6 +12,7 @@ public static class Program
 {
 	static readonly Stopwatch clock = Stopwatch.StartNew();
 	static double lastFrame;
+	const int swipeFrames = 6;
 
 	public static int Main(string[] args) {
 		for (int i = 0; i + 1 < args.Length; i++) {
@@ -33,7 +34,9 @@ public static class Program
 		return 0;
 	}
 
-	static void frame() {
+	// A frame as long as the real time since the last one, and at least `length` seconds.
+	static void frame(double length = 0) {
+		while (clock.Elapsed.TotalSeconds < lastFrame + length) { Thread.Sleep(1); }
 		double now = clock.Elapsed.TotalSeconds;
 		Engine.RunFrame((float)(now - lastFrame));
 		lastFrame = now;
@@ -74,8 +77,20 @@ public static class Program
 				break;
 			case "mouse":
 				var xy = arg.Split(' ');
-				Input.mousePosition = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
-				break;
+				var to = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
+				if (!Input.GetMouseButton(0)) {
+					Input.mousePosition = to;
+					break;
+				}
+				// A held move is a finger's swipe: it rests until now, then moves over a tenth of a
+				// second of a phone's frames, so its length is the same however fast commands come.
+				frame();
+				var from = Input.mousePosition;
+				for (int i = 1; i <= swipeFrames; i++) {
+					Input.mousePosition = Vector3.Lerp(from, to, (float)i / swipeFrames);
+					frame(1.0 / 60);
+				}
+				return "swiped";
 			case "press":
 			case "release":
 				Input.SetMouseButton(cmd == "press");

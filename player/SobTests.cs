@@ -59,9 +59,10 @@ public static partial class Scenes
 	// slot 1 is then replaced by the timer's sync, score included, before the screen is done.
 	static void touchNose(Transform root) {
 		var input = quad("touch", root, 0f, 0f, 5.6f, 10f).gameObject.AddComponent<STNoseInput>();
-		input.ForceMultiple = 12f;
+		// With SwipeMultiplier at 1 and the player's swipes at 60 frames a second, every nose
+		// slides about as far as the drag, in about a second.
+		input.ForceMultiple = 60f;
 		input.DrunkifyMultiple = 1f;
-		input.SwipeMultiplier = .04f;
 		input.MistakePenaltyTime = 2f;
 		input.InputDisplayDuration = .3f;
 		input.TargetQuad = quad("target", root, 0f, .5f, 1.2f, 1.2f).GetComponent<MeshFilter>();

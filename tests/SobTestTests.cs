@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -23,12 +24,6 @@ public class SobTestTests
 		}, 60f));
 		Assert.True(TestGame.RunUntil(() => timer.CountdownT0 < 0));
 		return timer;
-	}
-
-	static void mouse(float x, float y, bool held) {
-		Input.mousePosition = new Vector3(x, y, 0f);
-		Input.SetMouseButton(held);
-		Engine.RunFrame(.2f);
 	}
 
 	// Finished before the timeout; the score sent in the Input dataset is what the host adds at
@@ -58,6 +53,7 @@ public class SobTestTests
 		Assert.True(TestGame.RunUntil(() => TestGame.Find<HudCamController>().GetComponent<Camera>().enabled));
 	}
 
+	// The drags are typed as the player takes them, in real time, so they must work piped.
 	[Fact]
 	public void TouchYourNoseByDraggingEachNoseOntoTheTargetAndTapping() {
 		var timer = hostTo("nose");
@@ -66,20 +62,19 @@ public class SobTestTests
 		Assert.True(nose.ShowOnMistake.activeSelf);
 		TestGame.Frames(11, .2f);
 		Assert.False(nose.ShowOnMistake.activeSelf);
-		Vector2 target = nose.TargetQuad.transform.position;
-		for (int i = 0; i < 100 && !timer.TimingComplete; i++) {
+		Vector2 target = Camera.main.WorldToScreenPoint(nose.TargetQuad.transform.position);
+		for (int i = 0; i < 12 && !timer.TimingComplete; i++) {
 			if (nose.ShowOnTarget.activeSelf) {
 				Program.Run("tap touch");
-				TestGame.Frames(1, .2f);
+				Program.Run("wait 0.1");
 				continue;
 			}
-			var next = timer.GetComponentsInChildren<Rigidbody>()[0];
-			Vector2 push = (target - (Vector2)next.transform.position) * 150f;
-			mouse(360f, 640f, false);
-			mouse(360f, 640f, true);
-			mouse(360f + push.x, 640f + push.y, true);
-			mouse(360f + push.x, 640f + push.y, false);
-			TestGame.Frames(3, .2f);
+			Vector2 next = Camera.main.WorldToScreenPoint(timer.GetComponentsInChildren<Rigidbody>()[0].transform.position);
+			Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", next.x, next.y));
+			Program.Run("press");
+			Program.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", target.x, target.y));
+			Program.Run("release");
+			Program.Run("wait 0.8");
 		}
 		scored(timer);
 	}

@@ -16,6 +16,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
 		static int loading = -1, suspended;
+		const float physicsStep = .02f;
+		static float physicsTime;
 		internal static int activeScene;
 		internal static AsyncOperation pendingLoad;
 
@@ -84,9 +86,13 @@ namespace UnityEngine
 				if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) { call(b, "Update"); }
 			}
 			stepCoroutines();
-			foreach (var go in objects.ToArray()) {
-				var body = go.GetComponent<Rigidbody>();
-				if (body != null && go.activeInHierarchy) { body.step(Time.deltaTime); }
+			// Physics runs in fixed steps, as the engine's does: forces added since the last step act
+			// for one step, so a push does not grow with the frame's length.
+			for (; physicsTime + physicsStep <= Time.time; physicsTime += physicsStep) {
+				foreach (var go in objects.ToArray()) {
+					var body = go.GetComponent<Rigidbody>();
+					if (body != null && go.activeInHierarchy) { body.step(physicsStep); }
+				}
 			}
 			for (int i = 0; i < destroys.Count; i++) {
 				if (destroys[i].Value <= Time.time) { destroyNow(destroys[i].Key); destroys.RemoveAt(i--); }
