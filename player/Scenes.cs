@@ -211,8 +211,8 @@ public static partial class Scenes
 		text("drinkode", host.transform, string.Empty, 0f, -1f, .2f).gameObject.AddComponent<DrinkodeDisplay>().InsertedSpaces = 1;
 
 		var join = prefab("JoinScreen");
-		text("kode-msg", join.transform, string.Empty, 0f, -.2f);
 		var joinConn = connectScreen(join, game, false, "Join a game", "Type the host's Drinkode, then Return.");
+		text("kode-msg", join.transform, string.Empty, 0f, -.2f);
 		joinConn.InstOnCancel = playMenu;
 		var joinInput = join.AddComponent<JoinKodeInput>();
 		joinInput.InputMessage = "Enter the kode";

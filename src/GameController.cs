@@ -183,7 +183,7 @@ internal class GameController : MonoBehaviour
 		else if (curAnim != null && curAnim.SlidePos <= 0 && didRoundChange)
 		{
 			try { curAnim.StartSlideOut(false, Utilities.DestroyObject); }
-			catch { }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 
 		updateKardTracking();
@@ -342,7 +342,7 @@ internal class GameController : MonoBehaviour
 				{
 					if (curScreen.Destroyer != null)
 						curScreen.Destroyer.SetActive(true);
-					else Destroy(curScreen);
+					else Destroy(curScreen.gameObject);
 				}
 			};
 		}

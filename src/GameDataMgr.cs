@@ -157,7 +157,7 @@ class GameDataMgr {
 
             // Handle merged-form (drinks followed by sobriety test)
             bool merged = MergedSobTests;
-            if (merged || (ts == KoreStates.Drinks && SobTests == 0)) {
+            if (ts == KoreStates.Drinks && (merged || SobTests == 0)) {
 				if (TurnIndex < Players.Count - 1) {
                     return KoreStates.PreDrinkard;
                 }

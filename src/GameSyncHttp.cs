@@ -48,18 +48,19 @@ class GameSyncHttp : GameSyncMgr {
 		while (!w.isDone) {
 			State = NetworkRequestState.MakeReq;
 			yield return SmallWait;
-			// On timeout the coroutine ends with State Failed and without the quit handling
-			// further down, so a quitting player whose request times out never reaches the reload.
+			// On timeout the coroutine ends with State Failed; a quitting player goes on to the
+			// quit handling further down, as after a failed response.
 			if (timeout > 0 && NetTimeMgr.ConvertNowUTC () - reqTime > timeout) {
 				Debug.LogWarning ("Request timeout=" + RequestTimeout);
 				State = NetworkRequestState.Failed;
 				yield return SmallWait;
-				yield break;
+				if (!isPlayerQuitting) { yield break; }
+				break;
 			}
 		}
 
 		State = NetworkRequestState.GotResp;
-		Dictionary<string, object> responseData = processServerResponse (w);
+		Dictionary<string, object> responseData = w.isDone ? processServerResponse (w) : null;
 
 		if (responseData != null) {
 			if (responseData.ContainsKey("t_s")) {

@@ -66,9 +66,8 @@ class HostKodeScrambler : MonoBehaviour
 		{
 			t = RandomFreq;
 			string strRnd = string.Empty;
-			// Random.Range with ints excludes the upper bound, and the length minus one also
-			// leaves out the last character.
-			for (int i=0; i<4; i++) strRnd += validChars[UnityEngine.Random.Range(0, validChars.Length - 1)];
+			// Random.Range with ints excludes the upper bound, so every character can come up.
+			for (int i=0; i<4; i++) strRnd += validChars[UnityEngine.Random.Range(0, validChars.Length)];
 			kodeText.text = strRnd;
 			// With ClickRatio 0.5 a click plays every second scramble; volume is squared and fades
 			// over time.

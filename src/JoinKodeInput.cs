@@ -34,7 +34,6 @@ class JoinKodeInput : MonoBehaviour
 			{
 				kodeText = txt;
 				kodeText.text = string.Empty;
-				break;
 			}
 			else if (txt.gameObject.name.Contains("-msg"))
 				msgTexts.Add(txt);

@@ -113,13 +113,13 @@ class MsgController {
             if (gc.GDM.IsMaster) {
                 // The host writes the message directly and moves its own index on at once. Other
                 // players wait until the message comes back in the list.
-                gc.GDM.HostSendMsgDirect(pidMaxIndex[gc.GDM.PlayerId]++, sendingData);
+                gc.GDM.HostSendMsgDirect(++pidMaxIndex[gc.GDM.PlayerId], sendingData);
                 sendingData = null;
                 return; // client-side only, no bypass
             }
         }
 
-        if (sendingData != null) {
+        if (sendingData != null && !gc.GDM.IsMaster) {
             // Clients resend the same pending data every update, using the next index, until the
             // echoed list clears sendingData.
             DatasetTypes chan = gc.GDM.SendToMsgChannel(pidMaxIndex[gc.GDM.PlayerId] + 1, sendingData);
@@ -187,9 +187,9 @@ class MsgController {
 
         if (d.TryGetValue(KeyIHE, out move)) {
             int oldPctPenalty = Convert.ToInt32(move);
-            // The penalty is printed in hundredths with a "+0." prefix; 5 gives "+0.05%" and 250
-            // gives "+0.250%".
-            msg = "\"I've Had Enough!\" (+0." + (oldPctPenalty < 100 ? "0" : string.Empty) + oldPctPenalty + "%)";
+            // The penalty is in thousandths of a percent, as scores are, padded to three digits
+            // after a "+0." prefix; 5 gives "+0.005%" and 250 gives "+0.250%".
+            msg = "\"I've Had Enough!\" (+0." + (oldPctPenalty < 10 ? "00" : oldPctPenalty < 100 ? "0" : string.Empty) + oldPctPenalty + "%)";
             Debug.Log(msg);
             gc.DisplayMessage(pid, msg);
         }

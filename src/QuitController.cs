@@ -10,7 +10,7 @@ class QuitController : MonoBehaviour {
 		if (GameController.Instance != null && GameController.Instance.SyncMgr != null) {
 			GameController.Instance.SyncMgr.SendQuit();
 		} else {
-			Destroy(GameController.Instance.gameObject);
+			if (GameController.Instance != null) { Destroy(GameController.Instance.gameObject); }
 			GameDataMgr.Instance = null;
 			SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
 		}

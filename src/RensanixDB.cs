@@ -118,7 +118,7 @@ public class RensanixDB : MonoBehaviour
     {
         IsLoadingData = true;
         string deck = null;
-        TextAsset ta = Resources.Load<TextAsset>("kards.json");
+        TextAsset ta = Resources.Load<TextAsset>("kards");
         // Waiting one frame lets other objects finish starting before cards become available.
         yield return null;
 

@@ -74,8 +74,10 @@ public class ServerSettings : MonoBehaviour {
 					Debug.Log( "Got serverSettings!!!!! host=" + newHost );
 				}
 				// Any response holding the key ends the loop, even if the second key is missing.
+				req.Dispose();
 				break;
 			}
+			req.Dispose();
 		}
 	}
 }

@@ -31,7 +31,7 @@ internal class SignalDisplayController : MonoBehaviour
 		
 		float est = gc.NetTime.EstimatedServerTime() - gc.NetTime.LastServerTime;
 		float range = 1000f * (ErrorSecs - MinGoodSecs);
-		float clamp = Mathf.Clamp01( (est-MinGoodSecs)/range );
+		float clamp = Mathf.Clamp01( (est-1000f*MinGoodSecs)/range );
 		// The exponent is at least 1. The value is inverted, so a recent server time gives a high
 		// value.
 		clamp = 1f - Mathf.Pow(clamp, Mathf.Max(1f, ConnectionDisplayExpon));

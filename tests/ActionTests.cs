@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MiniJSON;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,10 @@ public class ActionTests
 		TestGame.Tap("drink-plus");
 		TestGame.Tap("had-enough");
 		Assert.True(TestGame.RunUntil(() => gdm.GetDrinks(0) == 1 && score(0) == 25));
+		// The host's own messages go into the message list, which stays a list for the others.
+		Assert.True(TestGame.RunUntil(() => TestGame.Post("id", "Player2", "k", kode, "dst", "ML").Contains("\"ML\"")));
+		var ml = (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(TestGame.Post("id", "Player2", "k", kode, "dst", "ML")))["ML"];
+		Assert.Single(ml);
 		send(kode, "Player2", "M1", 1, "{\"d\":\"2\"}");
 		Assert.True(TestGame.RunUntil(() => gdm.GetDrinks(1) == 2));
 		send(kode, "Player2", "M1", 1, "{\"d\":\"2\"}");
@@ -62,6 +67,31 @@ public class ActionTests
 	}
 
 	[Fact]
+	public void APlayerWhoTakesOverAsHostKeepsCountingTheirDrinks() {
+		string answer = TestGame.Post("new", "{\"RC\":1,\"TO\":30,\"ST\":1,\"DM\":1,\"KP\":\"a:b\"}");
+		string kode = answer.Substring(answer.IndexOf("\"kode\":\"") + 8, 4);
+		TestGame.Tap("join");
+		HostJoinConnect conn = null;
+		Assert.True(TestGame.RunUntil(() => (conn = TestGame.Find<HostJoinConnect>()) != null));
+		TestGame.Frames(5, .05f);
+		Program.Run("type " + kode);
+		Program.Run("key Return");
+		Assert.True(TestGame.RunUntil(() => conn.Connected));
+		string state = "{\"TS\":3,\"RI\":0,\"SCT\":1,\"HT\":1,\"PUT\":0,\"MUT\":{0},\"PS\":[0,0],\"PD\":[0,0],\"RS\":[],\"SKP\":[]}";
+		TestGame.Post("id", "Player1", "k", kode, "S", state.Replace("{0}", "0"));
+		TestGame.Tap("drink-menu");
+		TestGame.Tap("drink-plus");
+		// The host takes the drink off this phone's channel into the message list, then quits.
+		Assert.True(TestGame.RunUntil(() => TestGame.Post("id", "Player1", "k", kode, "dst", "M1").Contains("\"ix\":1")));
+		TestGame.Post("id", "Player1", "k", kode, "ML", "{\" \":[{\"pid\":\"Player2\",\"ix\":1,\"d\":{\"d\":\"1\"}}]}", "S", state.Replace("{0}", "5"));
+		Assert.True(TestGame.RunUntil(() => GameDataMgr.Instance.MsgList.Count == 1));
+		TestGame.Post("id", "Player1,", "k", kode);
+		Assert.True(TestGame.RunUntil(() => GameDataMgr.Instance.IsMaster));
+		TestGame.Tap("drink-plus");
+		Assert.True(TestGame.RunUntil(() => GameDataMgr.Instance.GetDrinks(0) == 1));
+	}
+
+	[Fact]
 	public void RenameAndBootKeepScoresWithTheirPlayers() {
 		string kode = startedGame();
 		var gdm = GameDataMgr.Instance;
@@ -75,5 +105,11 @@ public class ActionTests
 		Assert.Equal(new object[] { "Alice", "Player3" }, gdm.Players.ToArray());
 		Assert.Equal(25, score(1));
 		Assert.Contains("REJECT", TestGame.Post("id", "Player2", "k", kode));
+
+		// The host's own quit still resets the game when its request times out.
+		((GameSyncHttp)GameController.Instance.SyncMgr).RequestTimeout = .001f;
+		GameController.Instance.SyncMgr.SendQuit();
+		Assert.True(TestGame.RunUntil(() => GameController.Instance == null && GameDataMgr.Instance == null));
+		Assert.True(TestGame.RunUntil(() => TestGame.Post("id", "Alice", "k", kode).Contains("REJECT")));
 	}
 }

@@ -50,6 +50,17 @@ public class GameRulesTests
 		Assert.Equal(3, gdm.RoundIndex);
 		// Half marks out of 120 in two rounds, then out of 240 in the final round.
 		Assert.Equal(new object[] { 240, 240 }, ((List<object>)gdm.State["PS"]).ToArray());
+
+		// Merged sobriety tests still go through the kard and its drinks before the test.
+		GameDataMgr.Instance = null;
+		gdm = new GameDataMgr(1, 2, 128 | 1, 1);
+		seen.Clear();
+		gdm.AdvanceTurnState(t);
+		for (int i = 0; i < 4; i++) {
+			gdm.AdvanceTurnState(t += 1000);
+			seen.Add(gdm.TurnState);
+		}
+		Assert.Equal(new[] { KoreStates.PreDrinkard, KoreStates.Drinkard, KoreStates.Drinks, KoreStates.PreSobTest }, seen);
 	}
 
 	[Fact]

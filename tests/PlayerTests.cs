@@ -30,6 +30,7 @@ public class PlayerTests
 		Program.Run("key Return");
 		Assert.True(TestGame.RunUntil(() => conn.LastError != null));
 		Assert.Contains("ZZZZ", conn.LastError);
+		Assert.True(TestGame.RunUntil(() => Program.Screen().Contains("\"No game with that kode\"")));
 		Assert.True(GameController.Instance == null);
 		Assert.True(TestGame.RunUntil(() => !conn.Connecting));
 		Program.Run("type " + kode);

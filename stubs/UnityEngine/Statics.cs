@@ -92,7 +92,7 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object {
 			if (typeof(T) == typeof(Texture2D)) { return (T)(Object)new Texture2D { name = path }; }
 			string dir = Path.Combine(AppContext.BaseDirectory, "Resources");
-			foreach (var file in new string[] { path, path + ".json", path + ".txt", path + ".bytes" }) {
+			foreach (var file in new string[] { path + ".json", path + ".txt", path + ".bytes" }) {
 				var full = Path.Combine(dir, file);
 				if (File.Exists(full)) { return (T)(Object)new TextAsset(File.ReadAllText(full)) { name = path }; }
 			}
