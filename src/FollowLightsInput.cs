@@ -94,7 +94,7 @@ class FollowLightsInput : STestBehaviour
                 var closest = Vector2.one * 100000f;
                 for (var i = 0; i < count; i++)
                 {
-                    if (closest.sqrMagnitude > ((Vector2) light.transform.position - touchesTemp[i]).sqrMagnitude)
+                    if (((Vector2) light.transform.position - closest).sqrMagnitude > ((Vector2) light.transform.position - touchesTemp[i]).sqrMagnitude)
                         closest = touchesTemp[i];
                 }
                 light.ClosestInput = closest;

@@ -52,11 +52,9 @@ internal class STNoseInput : STestBehaviour{
 		//"offset" goes by 1 each time, this is the "row" of information
 		int offset=2;
 		STController.SetSyncVal(offset++, timing );
-		// Force is scaled by 1.25 on write but read back unscaled, so a replayed force is 25%
-		// stronger than the local one.
-		STController.SetSyncVal(offset++, ForceInput.x*1.25f );
+		STController.SetSyncVal(offset++, ForceInput.x );
 		
-		STController.SetSyncVal(offset++, ForceInput.y*1.25f );
+		STController.SetSyncVal(offset++, ForceInput.y );
 		for(int i=0; i<noses.Length; i++){
 			bool isNull=noses[i]==null;
 			// A destroyed nose is written as (0,0); SyncRead treats an exact zero position as
@@ -168,9 +166,8 @@ internal class STNoseInput : STestBehaviour{
 			updateGoals();
 	}
 	void updateInputDisplay(){
-		float t=ForceInput.sqrMagnitude;
-		// Ease-out of squared force magnitude: 0.5 gives 0.75. Only meaningful for magnitudes up
-		// to 1.
+		float t=Mathf.Min(1, ForceInput.sqrMagnitude);
+		// Ease-out of squared force magnitude, capped at 1: 0.5 gives 0.75.
 		t=1-((1-t)*(1-t) );
 		float angle=Mathf.Atan2(ForceInput.y, ForceInput.x);
 

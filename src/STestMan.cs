@@ -39,12 +39,12 @@ internal class STestMan : STestBehaviour{
 		Debug.Log("stc=" +(STController==null? "nul" : ""+STController.gameObject.name) );
 		Debug.Log("stt=" +(stTimer==null? "nul" : ""+stTimer.gameObject.name) );
 		// A finished timer sends 1 so the partner's copy reaches the goal.
-		STController.SetSyncVal(1, stTimer.TimingComplete? 1 : Pos.x );
+		STController.SetSyncVal(4, stTimer.TimingComplete? 1 : Pos.x );
 		STController.SetSyncVal(2, Pos.y );
 	}
 
 	internal override void SyncRead(){
-		Pos=new Vector2(STController.GetSyncVal(1), STController.GetSyncVal(2) );
+		Pos=new Vector2(STController.GetSyncVal(4), STController.GetSyncVal(2) );
 	}
 	void Start () {
 		Vector3 scale=GoalObject.transform.localScale;
@@ -92,7 +92,7 @@ internal class STestMan : STestBehaviour{
 	}
 	void updateAnim(UVAnimationFrame uv){
 		if((nextFrame-=Time.deltaTime)>0) return;
-		float fps=Mathf.Max(.0001f,Mathf.Lerp(WalkingFpsMin, WalkingFpsMax, (1-Pos.y)*(1-Pos.y) ));
+		float fps=Mathf.Max(.0001f,Mathf.Lerp(WalkingFpsMin, WalkingFpsMax, (1-Mathf.Abs(Pos.y))*(1-Mathf.Abs(Pos.y)) ));
 		while(nextFrame<=0){
 		 	nextFrame+=1.0f/fps;
 			uv.NextFrame();

@@ -91,6 +91,25 @@ public class SobTestTests
 		scored(timer);
 	}
 
+	// The first finger on the light nearer the middle; the second off the other light, by more
+	// than that light is from the middle, yet nearer it than the first finger.
+	[Fact]
+	public void WithTwoFingersEachLightTakesTheTouchNearestIt() {
+		var lights = hostTo("light").GetComponent<FollowLightsInput>().Lights;
+		var near = lights[0].transform.position.magnitude <= lights[1].transform.position.magnitude ? lights[0] : lights[1];
+		var far = near == lights[0] ? lights[1] : lights[0];
+		Vector2 off = (Vector2)far.transform.position + Vector2.right * (((Vector2)near.transform.position).magnitude + .1f);
+		try {
+			Input.Touches.Add(new Touch { position = Camera.main.WorldToScreenPoint(near.transform.position) });
+			Input.Touches.Add(new Touch { position = Camera.main.WorldToScreenPoint(off) });
+			TestGame.Frames(1);
+		} finally {
+			Input.Touches.Clear();
+		}
+		Assert.True((far.ClosestInput - off).magnitude < .01f);
+		Assert.True((near.ClosestInput - (Vector2)near.transform.position).magnitude < .5f);
+	}
+
 	static void hostSends(string kode, string dataset, string json) {
 		TestGame.Server.Handle(new Dictionary<string, string> { { "id", "Player1" }, { "k", kode }, { dataset, json } });
 	}
