@@ -247,6 +247,9 @@ class HudController : MonoBehaviour {
 	}
 
 	void updateRoundTicker() {
+		// With no players there is no ticker to move.
+		if (turnDisp == null || HudPlayers.Length <= 0)
+			return;
 		Vector3 newPos = turnDisp.transform.position;
 
 		int playerCount = HudPlayers.Length;

@@ -41,7 +41,7 @@ class KardPermanent : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		startingScale = transform.localScale;
-		startingPos = transform.localPosition;
+		startingPos = transform.position;
 	}
 	
 	// Update is called once per frame
@@ -52,8 +52,6 @@ class KardPermanent : MonoBehaviour {
 			float diff = Time.deltaTime / EnlargeTransTime * (IsEnlarged ? 1 : -1);
 			t = Mathf.Clamp01(t + diff);
 			transform.localScale = Vector3.Lerp(startingScale, EnlargedScale, t);
-			// Uses world position while the start was read as local, so the two only match when
-			// the parent has no offset.
 			transform.position = Vector3.Lerp(startingPos, EnlargedPosition, t);
 		}
 	}

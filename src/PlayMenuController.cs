@@ -51,10 +51,11 @@ public class PlayMenuController : MonoBehaviour
 		{
 			toInst = TitleScreen;
 			try {
-				// If the slide animation is missing, Escape does nothing, and toInst stays set so
-				// later buttons are ignored.
 				GetComponent<SlideAnimation>().StartSlideOut(true, onDone);
-			} catch {}
+			} catch {
+				// Without a slide animation, the title screen is swapped in at once.
+				onDone(null);
+			}
 		}
 	}
 

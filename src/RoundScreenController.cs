@@ -74,8 +74,8 @@ class RoundScreenController : DGameScreen
                 string finalText = rule[1];
                 
                 RensaNixcreenController.ReplaceNameText(ref finalText, drinkeeName);
-                // This reads GDM even on the path where GDM is null above.
-                RensaNixcreenController.FormatDrinksText(ref finalText, GDM.DrinkMultiple);
+                // Without game data the drinks are not multiplied.
+                RensaNixcreenController.FormatDrinksText(ref finalText, GDM == null ? 1 : GDM.DrinkMultiple);
                 
 
                 // Force update of drinkard. Make sure _AFTER_ the drinkard is active!

@@ -71,8 +71,9 @@ public class SlideAnimation : UnityEngine.MonoBehaviour
 		cachedPos = SlidePos;
 
 		// The sign is kept so the curve is symmetric. For example, with Expon 2, -0.5 gives -0.25.
+		// Sliding in uses DisplacementIn and sliding out DisplacementOut.
 		float x = UnityEngine.Mathf.Sign(SlidePos)*UnityEngine.Mathf.Pow(UnityEngine.Mathf.Abs(SlidePos), Expon);
-		transform.position = targetPos + (UnityEngine.Vector3)(DisplacementIn*x);
+		transform.position = targetPos + (UnityEngine.Vector3)((x > 0 ? DisplacementOut : DisplacementIn)*x);
 	}
 
 	private static void EmptyCallback(SlideAnimation anim) { }

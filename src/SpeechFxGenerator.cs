@@ -24,7 +24,10 @@ class SpeechFxGenerator : MonoBehaviour {
 			return;
 		}
 		var clips = isFemale ? FemaleBlips : MaleBlips;
-		// An empty clip array makes playSound throw, because index 0 is then out of range.
+		// An empty clip array has nothing to play.
+		if ( clips.Length < 1 ) {
+			return;
+		}
 		var rand = getRandom( clips.Length );
 		StartCoroutine( playSound( clips, rand ) );
 	}

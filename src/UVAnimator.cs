@@ -8,7 +8,7 @@ class UVAnimator : MonoBehaviour {
 	public bool FramesRunVertical;
 
 	float frameTime;
-	int frameIx;
+	int frameIx = -1;
 	Vector3 lastScale = Vector3.zero;
 	UVAnimationFrame uvAnim;
 
