@@ -10,6 +10,7 @@ public class AdMobFSAP : FullStopAdProvider {
 	private bool failed;
 
 	protected override void OnBeginLoad() {
+		loaded = failed = false;
 		intAd = new InterstitialAd(ProviderApiKey);
 		// These callbacks only set flags, which OnUpdateLoad reports when it is polled.
 		intAd.AdLoaded += (sender, e) => {
@@ -35,9 +36,10 @@ public class AdMobFSAP : FullStopAdProvider {
             Log("Admob interstitial request - intAd is " + (intAd == null ? "nul" : "not loaded."), 1);
 		}
 		else {
-			// On close or on leaving the app the ad is destroyed and intAd is nulled, which ends
-			// the wait loop below.
+			// On close or on leaving the app (whichever comes first) the ad is destroyed and intAd
+			// is nulled, which ends the wait loop below.
 			EventHandler<EventArgs> onCloseDelegate = (object o, EventArgs e) => {
+				if (intAd == null) return;
 				intAd.Destroy();
 				intAd = null;
 			};

@@ -16,9 +16,7 @@ public class AmznIntFSAP : FullStopAdProvider {
             initAds();
         }
 
-        adLoaded = false;
-        // adFailed is never reset here, so after one failure every later poll also reports
-        // failure.
+        adLoaded = adFailed = false;
         if (!mobileAds.LoadInterstitialAd().BooleanValue) {
             Log("Load Ad failed to start. A request may already be pending. " + mobileAds.ToString(), 1);
         }

@@ -114,6 +114,8 @@ internal class GoogAdController : MonoBehaviour
 	private void onIntClosed(object sender, EventArgs e)
 	{
 		Debug.Log("SUCCESS?! ad closed (meaning it was shown.)");
+		if (intAd == null)
+			return;
 		intAd.Destroy();
 		intAd = null;
 	}
@@ -125,7 +127,11 @@ internal class GoogAdController : MonoBehaviour
 		yield return new WaitForSeconds(secs);
 
 		if (intAd == null || !intAd.IsLoaded())
+		{
+			if (intAd != null)
+				intAd.Destroy();
 			intAd = null;	//	Retry request.
+		}
 	}
 
 	private void updateBanner()

@@ -19,19 +19,28 @@ public class MyMopubController : MonoBehaviour {
       makeIntRequest();
    }
    private void hookEvents() {
-      MoPubManager.onInterstitialLoadedEvent += () => {
-         Debug.Log( "Ad loaded!" );
-         IntAdReady = true;
-         failureCount = 0;
-      };
-      MoPubManager.onInterstitialFailedEvent += () => {
-         failRoutine = StartCoroutine( onFailedCoroutine() );
-      };
-      MoPubManager.onInterstitialExpiredEvent += () => {
-         Debug.Log( "Ad expired. Reloading..." );
-         IntAdReady = false;
-         makeIntRequest();
-      };
+      MoPubManager.onInterstitialLoadedEvent += onInterstitialLoaded;
+      MoPubManager.onInterstitialFailedEvent += onInterstitialFailed;
+      MoPubManager.onInterstitialExpiredEvent += onInterstitialExpired;
+   }
+   // The events are static, so a destroyed controller lets go of them.
+   void OnDestroy() {
+      MoPubManager.onInterstitialLoadedEvent -= onInterstitialLoaded;
+      MoPubManager.onInterstitialFailedEvent -= onInterstitialFailed;
+      MoPubManager.onInterstitialExpiredEvent -= onInterstitialExpired;
+   }
+   private void onInterstitialLoaded() {
+      Debug.Log( "Ad loaded!" );
+      IntAdReady = true;
+      failureCount = 0;
+   }
+   private void onInterstitialFailed() {
+      failRoutine = StartCoroutine( onFailedCoroutine() );
+   }
+   private void onInterstitialExpired() {
+      Debug.Log( "Ad expired. Reloading..." );
+      IntAdReady = false;
+      makeIntRequest();
    }
    private IEnumerator onFailedCoroutine() {
       // Cancels the retry still waiting, so only one delayed request is pending at a time.

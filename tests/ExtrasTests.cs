@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,6 +63,28 @@ public class ExtrasTests
 		Assert.Equal(new[] { FSAStates.Showing, FSAStates.Showing, FSAStates.Ready }, Array.ConvertAll(fsap.AdProviders, p => p.State));
 		Assert.Contains("Analytics: showAd {roundIx=r3, ad=admob}", lines);
 		Assert.Contains("Analytics: showAd {roundIx=r4, ad=amazon}", lines);
+
+		// Shown, a provider loads a new ad and is Ready again only once that has loaded.
+		Assert.True(TestGame.RunUntil(() => fsap.AdProviders[0].State == FSAStates.Ready));
+		lines = listen();
+		try {
+			Assert.True(fsap.ShowAd(5));
+		} finally {
+			Debug.Listener = null;
+		}
+		Assert.Contains(lines, l => l.StartsWith("AdMob placeholder interstitial shown"));
+
+		// The MoPub load is heard once, by the reloaded scene's controller alone.
+		int loads = 0;
+		Debug.Listener = (type, line) => { if (line == "Ad loaded!") { Interlocked.Increment(ref loads); } };
+		try {
+			Engine.LoadScene(1);
+			TestGame.Frames(2);
+			Thread.Sleep(1500);
+		} finally {
+			Debug.Listener = null;
+		}
+		Assert.Equal(1, loads);
 	}
 
 	[Fact]
