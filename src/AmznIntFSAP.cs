@@ -56,6 +56,16 @@ public class AmznIntFSAP : FullStopAdProvider {
         }
     }
 
+    // The plug-in outlives the scene, so a destroyed provider removes its own listeners.
+    void OnDestroy() {
+        if (mobileAds == null) {
+            return;
+        }
+        mobileAds.RemoveAdLoadedListener(onLoadSuccess);
+        mobileAds.RemoveAdFailedToLoadListener(onLoadFailure);
+        mobileAds.RemoveAdDismissedListener(onAdDismissed);
+    }
+
     private void onLoadSuccess(Ad loadedAd) {
         adLoaded = true;
         Log("SUCC typ=" + loadedAd.AdType + ", id=" + loadedAd.Identifier + ", json=" + loadedAd.ToJson());

@@ -74,9 +74,9 @@ public class ExtrasTests
 		}
 		Assert.Contains(lines, l => l.StartsWith("AdMob placeholder interstitial shown"));
 
-		// The MoPub load is heard once, by the reloaded scene's controller alone.
+		// The MoPub and Amazon loads are heard once each, by the reloaded scene's listeners alone.
 		int loads = 0;
-		Debug.Listener = (type, line) => { if (line == "Ad loaded!") { Interlocked.Increment(ref loads); } };
+		Debug.Listener = (type, line) => { if (line == "Ad loaded!" || line.StartsWith("(0): SUCC")) { Interlocked.Increment(ref loads); } };
 		try {
 			Engine.LoadScene(1);
 			TestGame.Frames(2);
@@ -84,7 +84,7 @@ public class ExtrasTests
 		} finally {
 			Debug.Listener = null;
 		}
-		Assert.Equal(1, loads);
+		Assert.Equal(2, loads);
 	}
 
 	[Fact]

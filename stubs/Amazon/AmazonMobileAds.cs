@@ -35,6 +35,9 @@ namespace com.amazon.mas.cpt.ads {
 		void AddAdLoadedListener(AdListener listener);
 		void AddAdFailedToLoadListener(AdListener listener);
 		void AddAdDismissedListener(AdListener listener);
+		void RemoveAdLoadedListener(AdListener listener);
+		void RemoveAdFailedToLoadListener(AdListener listener);
+		void RemoveAdDismissedListener(AdListener listener);
 		Ad CreateInterstitialAd();
 		BooleanResult LoadInterstitialAd();
 		BooleanResult IsInterstitialAdReady();
@@ -60,6 +63,9 @@ namespace com.amazon.mas.cpt.ads {
 		public void AddAdLoadedListener(AdListener listener) { loaded += listener; }
 		public void AddAdFailedToLoadListener(AdListener listener) { failedToLoad += listener; }
 		public void AddAdDismissedListener(AdListener listener) { dismissed += listener; }
+		public void RemoveAdLoadedListener(AdListener listener) { loaded -= listener; }
+		public void RemoveAdFailedToLoadListener(AdListener listener) { failedToLoad -= listener; }
+		public void RemoveAdDismissedListener(AdListener listener) { dismissed -= listener; }
 
 		public Ad CreateInterstitialAd() {
 			interstitial = new Ad { AdType = AdType.Interstitial, Identifier = ++lastId };
