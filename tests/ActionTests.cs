@@ -47,7 +47,9 @@ public class ActionTests
 		Assert.True(TestGame.RunUntil(() => gdm.GetDrinks(2) == 1));
 		Assert.Equal(2, gdm.GetDrinks(1));
 		Assert.Equal(25, score(2));
-		Assert.True(TestGame.RunUntil(() => Program.Screen().Contains("Player3: Took 1 drink.")));
+		// Player3's drink follows the penalty; within the message delay it goes without the name.
+		Assert.True(TestGame.RunUntil(() => Program.Screen().Contains("Player3: \"I've Had Enough!\" (+0.025%)")));
+		Assert.True(TestGame.RunUntil(() => Program.Screen().Contains("Player3: Took 1 drink.") || Program.Screen().Contains("\"Took 1 drink.\"")));
 	}
 
 	[Fact]
@@ -68,15 +70,7 @@ public class ActionTests
 
 	[Fact]
 	public void APlayerWhoTakesOverAsHostKeepsCountingTheirDrinks() {
-		string answer = TestGame.Post("new", "{\"RC\":1,\"TO\":30,\"ST\":1,\"DM\":1,\"KP\":\"a:b\"}");
-		string kode = answer.Substring(answer.IndexOf("\"kode\":\"") + 8, 4);
-		TestGame.Tap("join");
-		HostJoinConnect conn = null;
-		Assert.True(TestGame.RunUntil(() => (conn = TestGame.Find<HostJoinConnect>()) != null));
-		TestGame.Frames(5, .05f);
-		Program.Run("type " + kode);
-		Program.Run("key Return");
-		Assert.True(TestGame.RunUntil(() => conn.Connected));
+		string kode = TestGame.JoinedGame();
 		string state = "{\"TS\":3,\"RI\":0,\"SCT\":1,\"HT\":1,\"PUT\":0,\"MUT\":{0},\"PS\":[0,0],\"PD\":[0,0],\"RS\":[],\"SKP\":[]}";
 		TestGame.Post("id", "Player1", "k", kode, "S", state.Replace("{0}", "0"));
 		TestGame.Tap("drink-menu");

@@ -116,15 +116,7 @@ public class SobTestTests
 
 	[Fact]
 	public void AWatchersTestFollowsTheOtherPlayersValuesAndEndsWhenTheyFinish() {
-		string answer = TestGame.Server.Handle(new Dictionary<string, string> { { "new", "{\"RC\":1,\"TO\":30,\"ST\":1,\"DM\":1,\"KP\":\"a:b\"}" } });
-		string kode = answer.Substring(answer.IndexOf("\"kode\":\"") + 8, 4);
-		TestGame.Tap("join");
-		HostJoinConnect conn = null;
-		Assert.True(TestGame.RunUntil(() => (conn = TestGame.Find<HostJoinConnect>()) != null));
-		TestGame.Frames(5, .05f);
-		Program.Run("type " + kode);
-		Program.Run("key Return");
-		Assert.True(TestGame.RunUntil(() => conn.Connected));
+		string kode = TestGame.JoinedGame();
 		hostSends(kode, "I", "{\"CT\":2,\"STV\":[0.1,0,0.5,0.3,-0.2]}");
 		hostSends(kode, "S", "{\"TS\":5,\"RI\":0,\"SCT\":1,\"HT\":1,\"PUT\":0,\"MUT\":0,\"PS\":[0,0],\"PD\":[0,0],\"RS\":[],\"SKP\":[]}");
 		STWalkController walk = null;

@@ -78,6 +78,20 @@ static class TestGame
 		return conn;
 	}
 
+	// This phone joins a new game of one round whose host is another phone; returns its kode.
+	public static string JoinedGame() {
+		string answer = Post("new", "{\"RC\":1,\"TO\":30,\"ST\":1,\"DM\":1,\"KP\":\"a:b\"}");
+		string kode = answer.Substring(answer.IndexOf("\"kode\":\"") + 8, 4);
+		Tap("join");
+		HostJoinConnect conn = null;
+		Assert.True(RunUntil(() => (conn = Find<HostJoinConnect>()) != null));
+		Frames(5, .05f);
+		Program.Run("type " + kode);
+		Program.Run("key Return");
+		Assert.True(RunUntil(() => conn.Connected));
+		return kode;
+	}
+
 	public static T Find<T>() where T : Component {
 		foreach (var go in Engine.Objects) { if (go.activeInHierarchy && go.GetComponent<T>() != null) { return go.GetComponent<T>(); } }
 		return null;
