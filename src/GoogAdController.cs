@@ -126,10 +126,9 @@ internal class GoogAdController : MonoBehaviour
 		secs = Mathf.Min(secs*2, 120);
 		yield return new WaitForSeconds(secs);
 
-		if (intAd == null || !intAd.IsLoaded())
+		if (intAd != null && !intAd.IsLoaded())
 		{
-			if (intAd != null)
-				intAd.Destroy();
+			intAd.Destroy();
 			intAd = null;	//	Retry request.
 		}
 	}

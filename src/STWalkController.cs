@@ -101,7 +101,7 @@ internal class STWalkController : STestBehaviour{
 	}
 	void updateAnim(UVAnimationFrame uv){
 		if((nextFrame-=Time.deltaTime)>0) return;
-		// Walks fastest near Pos.y of -1 and slowest near 1; the floor stops a divide by zero.
+		// Walks fastest on the line (Pos.y of 0) and slowest at either edge; the floor stops a divide by zero.
 		float fps=Mathf.Max(.0001f,Mathf.Lerp(WalkingFpsMin, WalkingFpsMax, (1-Mathf.Abs(Pos.y))*(1-Mathf.Abs(Pos.y)) ));
 		// Catches up on several frames if a long frame passed.
 		while(nextFrame<=0){

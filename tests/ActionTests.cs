@@ -37,9 +37,9 @@ public class ActionTests
 		TestGame.Tap("had-enough");
 		Assert.True(TestGame.RunUntil(() => gdm.GetDrinks(0) == 1 && score(0) == 25));
 		// The host's own messages go into the message list, which stays a list for the others.
-		Assert.True(TestGame.RunUntil(() => TestGame.Post("id", "Player2", "k", kode, "dst", "ML").Contains("\"ML\"")));
-		var ml = (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(TestGame.Post("id", "Player2", "k", kode, "dst", "ML")))["ML"];
-		Assert.Single(ml);
+		string answer = null;
+		Assert.True(TestGame.RunUntil(() => (answer = TestGame.Post("id", "Player2", "k", kode, "dst", "ML")).Contains("\"ML\"")));
+		Assert.Single((Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(answer))["ML"]);
 		send(kode, "Player2", "M1", 1, "{\"d\":\"2\"}");
 		Assert.True(TestGame.RunUntil(() => gdm.GetDrinks(1) == 2));
 		send(kode, "Player2", "M1", 1, "{\"d\":\"2\"}");
