@@ -63,7 +63,7 @@ internal class GameController : MonoBehaviour
 		added |= msgDisplayDelay <= 0;
 
 		lastPidOnScreen = pid;
-		TextMesh tmInst = ((GameObject)Instantiate(MsgDisplayPrefab.gameObject)).GetComponent<TextMesh>();
+		TextMesh tmInst = Instantiate(MsgDisplayPrefab.gameObject).GetComponent<TextMesh>();
 
 		pid += ": ";
 		if (!added)
@@ -118,7 +118,6 @@ internal class GameController : MonoBehaviour
 
 		if ((SyncMgr = GetComponent<GameSyncMgr>()) != null)
 			initSyncMgrRate = SyncMgr.UpdateInterval;
-		else (string.Empty).ToString();
 
 		ReinitGDM();
 		DrinkScreenMethods.Inst.gameObject.SetActive(true);
@@ -334,7 +333,7 @@ internal class GameController : MonoBehaviour
 		// least TimeoutDuration seconds; server time is in milliseconds, hence the factor of 1000.
 		if (GDM.IsBlockingForInput && !GDM.IsLocalTurn && NetTime.EstimatedServerTime() - GDM.StateChangeTime >= (long)(GDM.TimeoutDuration * 1000) && bootInst == null)
 		{
-			bootInst = (GameObject)Instantiate(HostBootButton);
+			bootInst = Instantiate(HostBootButton);
 			bootInst.GetComponentInChildren<ButtonController>().CallbackOnTrigger += (osa) =>
 			{
 				SyncMgr.SendQuit(GDM.CurrentPlayerId);

@@ -78,7 +78,7 @@ class GameDataMgr {
 	public List<object> MsgList { get { var phash = getDict(DatasetTypes.MsgList); return phash.Count < 1 ? null : phash.First().Value as List<object>; } }
 
 	// derived
-	public bool IsMaster { get { var players = this.Players; return PlayerId == null || (object)players != null && players.Count > 0 && PlayerId.Equals(players[0]); } }
+	public bool IsMaster { get { var players = this.Players; return PlayerId == null || players != null && players.Count > 0 && PlayerId.Equals(players[0]); } }
 	public int RoundCount { get { return Convert.ToInt32(Props[GetKey(PropTypes.RoundCount)]); } }
 	public float TimeoutDuration { get { return Convert.ToSingle(Props[GetKey(PropTypes.TimeOut)]); } }
 	public int DrinkMultiple { get { return Convert.ToInt32(Props[GetKey(PropTypes.DrinkMult)]); } }
@@ -270,7 +270,6 @@ class GameDataMgr {
 		string curPlayerId = CurrentPlayerId;
 		int localIx = GetPlayerIndex(PlayerId);
 		bool wasMaster = IsMaster;
-		float inputTimeWas = InputTime;
 
 		// Integrate reliably recieved data into dictionaries
 		object value;

@@ -41,17 +41,17 @@ class GdmOutput2 : MonoBehaviour
 			SB.Length = 0;
 			foreach( KeyValuePair<string, object> kv in dict )
 			{
-				SB.Append(kv.@Key).Append(": ");
+				SB.Append(kv.Key).Append(": ");
 
 				// A List<int> is not IEnumerable<object>, so it prints as one value.
-				if(!(kv.@Value is IEnumerable<object>))
+				if(!(kv.Value is IEnumerable<object>))
 				{
 					SB.Append(kv.Value).Append(", ");
 					continue;
 				}
 				SB.Append("< ");
 				bool first = true;
-				foreach( object o in kv.@Value as IEnumerable<object> )
+				foreach( object o in kv.Value as IEnumerable<object> )
 				{
 					if( !first )
 						SB.Append (", ");

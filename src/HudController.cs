@@ -137,7 +137,7 @@ class HudController : MonoBehaviour {
 
 	void setupPlayers() {
 		if (playersRoot != null) {
-			Destroy(playersRoot.gameObject);
+			Destroy(playersRoot);
 		}
 		playersRoot = new GameObject("PlayerEntries("+PlayerCount+")");
 		playersRoot.transform.parent = transform;

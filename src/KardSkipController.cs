@@ -70,5 +70,4 @@ public class KardSkipController : MonoBehaviour
     private bool skippedKard;
     private TextMesh nameCountDisplay;
     private UVAnimationFrame buttonAnim;
-    private int skipsNeeded;
 }

@@ -13,11 +13,6 @@ class LightMover1 : STestBehaviour
 
     internal override void SyncRead() {}
 
-    void Start()
-    {
-        var stl = GetComponent<STestLight>();
-    }
-
     // Update is called once per frame
     void Update()
     {

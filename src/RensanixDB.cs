@@ -43,7 +43,7 @@ public class RensanixDB : MonoBehaviour
             db.NextDrinkard(DrinkardFlags.Persistent, DrinkardFlags.None);
             kardCount[ix] = db.CurrentTitle + ":" + db.CurrentText;
         }
-        return string.Join("@@", kardCount);
+        return string.Join(GameDataMgr.RuleKardListSeparator, kardCount);
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ public class RensanixDB : MonoBehaviour
             if (deck.Count > 3)
             {
                 Flags[ix] = deck[3] + string.Empty;
-                ConvertedFlags[ix] = (DrinkardFlags)(Flags[ix].Length < 1 ? 0: (int)convertFlags(Flags[ix]));
+                ConvertedFlags[ix] = Flags[ix].Length < 1 ? DrinkardFlags.None : convertFlags(Flags[ix]);
             }
             else
             {

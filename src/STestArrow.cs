@@ -8,7 +8,7 @@ public class STestArrow : MonoBehaviour {
 	/// <summary>
 	/// Height comes from the first "fade" child; with none this throws.
 	/// </summary>
-	public float ArrowHeight{get{ return Mathf.Abs((fadeArrows[0] as GameObject).transform.lossyScale.y); }}
+	public float ArrowHeight{get{ return Mathf.Abs(fadeArrows[0].transform.lossyScale.y); }}
 	void Start () {
 		// Must sit directly under an STWalkInput_OLD, whose value drives the fade.
 		if((input=transform.parent.GetComponent<STWalkInput_OLD>())==null)

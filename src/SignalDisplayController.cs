@@ -20,7 +20,7 @@ internal class SignalDisplayController : MonoBehaviour
 			return;
 		}
 		// The display refreshes UpdatesPerSecond times a second, not every frame.
-		timer = 1f / (float)UpdatesPerSecond;
+		timer = 1f / UpdatesPerSecond;
 
 		GameController gc = GameController.Instance;
 		if (gc == null) {

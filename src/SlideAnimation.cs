@@ -49,10 +49,9 @@ public class SlideAnimation : UnityEngine.MonoBehaviour
 
 	private void Update()
 	{
-		float f;
-		if (SlidePos < 0 && (SlidePos = f = SlidePos + UnityEngine.Time.deltaTime/InTime) >= 0)
+		if (SlidePos < 0 && (SlidePos = SlidePos + UnityEngine.Time.deltaTime/InTime) >= 0)
 			SlidePos = cb == null ? 0f : float.Epsilon;
-		else if (SlidePos > 0 && SlidePos < 1 && (SlidePos = f = SlidePos + UnityEngine.Time.deltaTime/OutTime) >= 1)
+		else if (SlidePos > 0 && SlidePos < 1 && (SlidePos = SlidePos + UnityEngine.Time.deltaTime/OutTime) >= 1)
 		{	//	Slide-out.
 			SlidePos = 1;
 			cb(this);

@@ -54,13 +54,10 @@ class UVAnimator : MonoBehaviour {
 
 	void setAnimFrame() {
 		int columns = uvAnim.FrameColumns;
-		int rows = uvAnim.FrameRows;
 		int cell = AnimationFrameCells[ frameIx ];
 		// Cell maps to FrameX = cell % columns and FrameY = cell / columns.
 		int row = cell % columns;
 		int column = cell / columns;
-		uvAnim.FrameColumns = columns;
-		uvAnim.FrameRows = rows;
 		uvAnim.FrameX = row;
 		uvAnim.FrameY = column;
 	}
