@@ -92,8 +92,8 @@ internal class DialogController : MonoBehaviour
 			}
 		}
 
-		bool slideOutStarter = slideAnim == null || slideAnim.SlidePos == 0f;
-		if (GDM != null && !GDM.IsLocalTurn && !GDM.IsMaster && GDM.TurnState == KoreStates.PreDrinkard && slideOutStarter) {
+		bool slideAtRest = slideAnim == null || slideAnim.SlidePos == 0f;
+		if (GDM != null && !GDM.IsLocalTurn && !GDM.IsMaster && GDM.TurnState == KoreStates.PreDrinkard && slideAtRest) {
 			// The first qualifying frame only records the state time. A later, newer state change
 			// on a non-master, non-local device in PreDrinkard then dismisses the dialog. This
 			// only happens while the slide is at rest.

@@ -247,10 +247,10 @@ internal class GameController : MonoBehaviour
 
 		Debug.Log("ADD permanent: title=" + title);
 
-		KardPermanent lastKard = (permKards.Count < 1) ? null : permKards[permKards.Count - 1];
+		KardPermanent prevKard = (permKards.Count < 1) ? null : permKards[permKards.Count - 1];
 		Vector3 pos = PermanentPrefab.transform.position;
-		if (lastKard != null)
-			pos = lastKard.transform.position + new Vector3(-0.1f * (permKards.Count % 2), -0.2f, -0.01f);
+		if (prevKard != null)
+			pos = prevKard.transform.position + new Vector3(-0.1f * (permKards.Count % 2), -0.2f, -0.01f);
 
 		KardPermanent nextKard = Instantiate(PermanentPrefab, pos, Quaternion.identity);
 		nextKard.Drinkard.Title = title;
@@ -457,24 +457,24 @@ internal class GameController : MonoBehaviour
 
 	private DGameScreen getRoundSpecificScreen(int screenIx)
 	{
-		int rixSob = GDM.CurrentSobTestIndex;
+		int sobTestIx = GDM.CurrentSobTestIndex;
 		// Picks a screen from RoundSpecificScreens for a state whose StateScreens slot is null;
 		// the pick depends on which null slot this is and on the current sob-test index.
 		int n = 0;  // number of null screens we've found
-		int bothScreenIxAndRSI = 0; //number of null screens before this, times sobtest. sobtest greater than 0 means a both-screen, so screen-1 is drink, screen+1 is sob
+		int nullScreensBefore = 0; //number of null screens before this, times sobtest. sobtest greater than 0 means a both-screen, so screen-1 is drink, screen+1 is sob
 		for (int i = 0; i < StateScreens.Length; ++i)
 		{
 			if (StateScreens[i] == null)
 			{
 				++n;
 				if (i < screenIx)
-					++bothScreenIxAndRSI;
+					++nullScreensBefore;
 			}
 		}
 
 		// Example: null slots at 2, 5 and 7 give n=3; for screenIx 5, one null slot lies before
-		// it, so with rixSob 2 the index is 1 + 3*2 = 7, and the modulo keeps it inside the array.
-		int index = bothScreenIxAndRSI + (n * rixSob); // could be literally anything, so ensure it's safe for array access:
+		// it, so with sobTestIx 2 the index is 1 + 3*2 = 7, and the modulo keeps it inside the array.
+		int index = nullScreensBefore + (n * sobTestIx); // could be literally anything, so ensure it's safe for array access:
 		return RoundSpecificScreens[index % RoundSpecificScreens.Length];
 	}
 }

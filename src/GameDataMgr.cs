@@ -53,13 +53,13 @@ class GameDataMgr {
 		if (Instance != null) { throw new UnityException("Trying to create new GDM while Instance is non-null"); }
 		Instance = this;
 		initGameDataKeys();
-		initalizeData(1);
+		initializeData(1);
 	}
 	internal GameDataMgr(int offlinePlayers, int rounds, byte sobTests, int drinkMult) {
 		if (Instance != null) { throw new UnityException("Trying to create new GDM while Instance is non-null"); }
 		Instance = this;
 		initGameDataKeys();
-		initalizeData(offlinePlayers);
+		initializeData(offlinePlayers);
 		Props[GetKey(PropTypes.RoundCount)] = rounds;
 		Props[GetKey(PropTypes.SobTests)] = sobTests;
 		Props[GetKey(PropTypes.KardPerms)] = RensanixDB.BuildGameRules(rounds);
@@ -82,7 +82,7 @@ class GameDataMgr {
 	public int RoundCount { get { return Convert.ToInt32(Props[GetKey(PropTypes.RoundCount)]); } }
 	public float TimeoutDuration { get { return Convert.ToSingle(Props[GetKey(PropTypes.TimeOut)]); } }
 	public int DrinkMultiple { get { return Convert.ToInt32(Props[GetKey(PropTypes.DrinkMult)]); } }
-	/// <summary>Which sobriety test(s) are enabled (bitwise: &1=coinFlip &4=degaussing &2=HML &128=MERGED)</summary>
+	/// <summary>Which sobriety test(s) are enabled (bitwise: &1=walk the line &2=touch your nose &4=follow the lights &128=MERGED)</summary>
 	public byte SobTests { get { return Convert.ToByte(Props[GetKey(PropTypes.SobTests)]); } }
 	public string RulesString { get { return Props[GetKey(PropTypes.KardPerms)].ToString(); }
 	}
@@ -391,14 +391,14 @@ class GameDataMgr {
 		Debug.Log(PlayerId + " got new players=" + Utilities.Print(Players) + ", old players=" + Utilities.Print(playersTemp));
 
 		// Handle local player updating
-		int curPlayerCount = Players.Count; // Number of players locally
-		int givenPlayerCount = playersTemp.Count; // Number of players now
-		int curPlayerIx = GetPlayerIndex(curPlayerId); // Previous local player index 
+		int curPlayerCount = Players.Count; // Number of players now
+		int prevPlayerCount = playersTemp.Count; // Number of players before this update
+		int curPlayerIx = GetPlayerIndex(curPlayerId); // New index of the player whose turn it was
 		bool newMaster = wasMaster || IsMaster; // Am I/was I host before or after change?
-		bool wasAdded = curPlayerCount > givenPlayerCount;
-		bool wasRemoved = curPlayerCount < givenPlayerCount;
-		bool isSelfRemoved = curPlayerIx < 0;
-		bool handleUpdate = wasRemoved && isSelfRemoved;
+		bool wasAdded = curPlayerCount > prevPlayerCount;
+		bool wasRemoved = curPlayerCount < prevPlayerCount;
+		bool isCurPlayerRemoved = curPlayerIx < 0;
+		bool handleUpdate = wasRemoved && isCurPlayerRemoved;
 		Debug.Log("pidIx=" + curPlayerIx + ", master=" + newMaster + ", curPlayerId(ix)=" + curPlayerId + "(" + curPlayerIx + "), isLost=" + wasRemoved + ", isAdded=" + wasAdded);
 
 		// Host handles processing of players list (specifically score/drink arrays).
@@ -517,8 +517,8 @@ class GameDataMgr {
 		StringBuilder sb = new StringBuilder();
 		var keys = new List<string>();
 		var enumTypes = new Type[] { typeof(DatasetTypes), typeof(PropTypes), typeof(StateTypes), typeof(InputTypes), typeof(DrinkardFieldTypes) };
-		foreach (var especEnum in enumTypes) {
-			var enumNames = Enum.GetNames(especEnum);
+		foreach (var enumType in enumTypes) {
+			var enumNames = Enum.GetNames(enumType);
 			foreach (var enumValue in enumNames) {
 				sb.Length = 0;
 				for (int i = 0; i < enumValue.Length; i++) {
@@ -526,13 +526,13 @@ class GameDataMgr {
 				}
 				keys.Add(sb.ToString());
 			}
-			gameDataKeys.Add(especEnum, keys.ToArray());
+			gameDataKeys.Add(enumType, keys.ToArray());
 			keys.Clear();
 		}
 	}
-	private void initalizeData(int players) {
+	private void initializeData(int players) {
 		// Confirm that this only gets called on a newly-created object
-		foreach (var kvp in allGameData) { if ((kvp.Value as Dictionary<string, object>).Count > 0) { throw new UnityException("Only call SetInitializeData on a newly-created GDM!"); } }
+		foreach (var kvp in allGameData) { if ((kvp.Value as Dictionary<string, object>).Count > 0) { throw new UnityException("Only call initializeData on a newly-created GDM!"); } }
 
 		var plKey = GetKey(DatasetTypes.Players);
 		var msgKey = GetKey(DatasetTypes.MsgList);
@@ -564,19 +564,19 @@ class GameDataMgr {
 		var drinks = State[GetKey(StateTypes.PlayerDrinks)] as List<object>;
 		int max = 0;
 		int count = ply.Count;
-		var newPilc = createEmptyList(count, 0);
-		var newPldrks = createEmptyList(count, 0);
+		var newScores = createEmptyList(count, 0);
+		var newDrinks = createEmptyList(count, 0);
 		for (int i = 0; i < count; i++) {
 			if (i < scores.Count) {
 				max = Mathf.Max(max, Convert.ToInt32(scores[i]));
-				newPilc[i] = scores[i];
-				newPldrks[i] = drinks[i];
+				newScores[i] = scores[i];
+				newDrinks[i] = drinks[i];
 			} else {
-				newPilc[i] = max;
+				newScores[i] = max;
 			}
 		}
-		State[GetKey(StateTypes.PlayerScores)] = newPilc;
-		State[GetKey(StateTypes.PlayerDrinks)] = newPldrks;
+		State[GetKey(StateTypes.PlayerScores)] = newScores;
+		State[GetKey(StateTypes.PlayerDrinks)] = newDrinks;
 	}
 	private void hostLostPlayer(List<object> previousPlayers, bool curPlayerQuit) {
 		List<object> curPlayers = Players;

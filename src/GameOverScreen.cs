@@ -23,9 +23,9 @@ public class GameOverScreen : MonoBehaviour {
 	void setWinLoseNames()
 	{
 		// Index 0 is taken as the winner and the last index as the loser.
-		int [] sortedIDsbyScore = GameDataMgr.Instance.GetScoreRankings();
-		WinnerNameDisplay.text = GameDataMgr.Instance.Players[ sortedIDsbyScore[0] ].ToString();
-		LoserNameDisplay.text = GameDataMgr.Instance.Players[ sortedIDsbyScore[sortedIDsbyScore.Length - 1] ].ToString();
-		LoserBacDisplay.text = string.Format(LoserBacDisplay.text, GameDataMgr.Instance.GetScore( sortedIDsbyScore[sortedIDsbyScore.Length - 1] ).ToString() );
+		int [] rankings = GameDataMgr.Instance.GetScoreRankings();
+		WinnerNameDisplay.text = GameDataMgr.Instance.Players[ rankings[0] ].ToString();
+		LoserNameDisplay.text = GameDataMgr.Instance.Players[ rankings[rankings.Length - 1] ].ToString();
+		LoserBacDisplay.text = string.Format(LoserBacDisplay.text, GameDataMgr.Instance.GetScore( rankings[rankings.Length - 1] ).ToString() );
 	}
 }

@@ -21,10 +21,10 @@ public class HudCamController : MonoBehaviour {
 			cam.enabled = true;
 		}
 
-		float cameraViewWidth = cam.orthographicSize * 2f;
+		float cameraViewHeight = cam.orthographicSize * 2f;
 		// Visible width is 2 × orthographicSize × aspect, e.g. size 5 at aspect 1.5 gives 15
 		// units.
-		float currentViewWidth = cameraViewWidth * cam.aspect;
+		float currentViewWidth = cameraViewHeight * cam.aspect;
 
 		Vector2 pos = HudImgBackground.transform.position;
 		Vector2 size = HudImgBackground.bounds.size;

@@ -111,8 +111,8 @@ class HudController : MonoBehaviour {
 
 			for (int j=0; j < playerCount; j++) {
 				// The first tick of each round is the longer divider line, the rest turn ticks.
-				var player = j == 0 ? RoundDividerLine : TurnTickLine;
-				var line = GameObject.Instantiate(player.gameObject).transform;
+				var linePrefab = j == 0 ? RoundDividerLine : TurnTickLine;
+				var line = GameObject.Instantiate(linePrefab.gameObject).transform;
 				line.gameObject.name = "r"+(i+1)+"t"+(j+1);
 				line.localScale = new Vector3(line.localScale.x, lineScaleY * 2f, 1f);
 				if (j == 0) { // round lines need to be a little longer than turn ticks
@@ -124,14 +124,14 @@ class HudController : MonoBehaviour {
 			}
 		}
 
-		Transform turnThing = GameObject.Instantiate(RoundDividerLine.gameObject).transform;
+		Transform lastLine = GameObject.Instantiate(RoundDividerLine.gameObject).transform;
 		// A closing divider under the final round marks the end of the ticker.
 		float lastRoundHeight = -(rounds * turnSpacing * playerCount);
-		turnThing.gameObject.name = "line-last";
-		turnThing.localScale = new Vector3(TurnTickLine.transform.localScale.x, lineScaleY * 2f, 1f) * 2;
-		turnThing.position = transform.position + (Vector3)TurnTickOffset
-			+ new Vector3(-turnThing.localScale.x/2, (lastRoundHeight + 0.5f * turnSpacing), 0);
-		turnThing.parent = turnDisp.transform;
+		lastLine.gameObject.name = "line-last";
+		lastLine.localScale = new Vector3(TurnTickLine.transform.localScale.x, lineScaleY * 2f, 1f) * 2;
+		lastLine.position = transform.position + (Vector3)TurnTickOffset
+			+ new Vector3(-lastLine.localScale.x/2, (lastRoundHeight + 0.5f * turnSpacing), 0);
+		lastLine.parent = turnDisp.transform;
 
 	}
 

@@ -31,10 +31,10 @@ class MsgController {
         // Scanning runs newest first, so the first entry found for each pid holds its highest
         // index. The local pid's index is taken while it is still 0.
         for (int ii = msgList.Count - 1; ii >= 0; ii--) {
-            Dictionary<string, object> i = msgList[ii] as Dictionary<string, object>;
-            if (!pidMaxIndex.ContainsKey(i["pid"].ToString()) || (i["pid"].ToString() == gc.GDM.PlayerId && pidMaxIndex[gc.GDM.PlayerId] == 0)) {
-                int qMax = Convert.ToInt32(i["ix"]);
-                pidMaxIndex[i["pid"].ToString()] = qMax;
+            Dictionary<string, object> entry = msgList[ii] as Dictionary<string, object>;
+            if (!pidMaxIndex.ContainsKey(entry["pid"].ToString()) || (entry["pid"].ToString() == gc.GDM.PlayerId && pidMaxIndex[gc.GDM.PlayerId] == 0)) {
+                int qMax = Convert.ToInt32(entry["ix"]);
+                pidMaxIndex[entry["pid"].ToString()] = qMax;
             }
         }
         foreach (string key in new string[] { KeyIHE, KeySKIP, KeyMESSAGE, KeyDRINK }) {
@@ -150,9 +150,9 @@ class MsgController {
         // Walks newest to oldest and stops at the newest entry seen on the last pass, so every
         // message is shown once.
         for (int ii = msgListSize - 1; ii >= 0; ii--) {
-            Dictionary<string, object> i = msgList[ii] as Dictionary<string, object>;
-            int ix = Convert.ToInt32(i["ix"]);
-            pid = i["pid"].ToString();
+            Dictionary<string, object> entry = msgList[ii] as Dictionary<string, object>;
+            int ix = Convert.ToInt32(entry["ix"]);
+            pid = entry["pid"].ToString();
 
             if (lastMsgPid == null) {
                 lastMsgPid = pid;
@@ -175,28 +175,28 @@ class MsgController {
             pidMaxIndex.TryGetValue(pid, out oldMax);
             pidMaxIndex[pid] = Mathf.Max(oldMax, ix);
 
-            var data = i["d"] as Dictionary<string, object>;
+            var data = entry["d"] as Dictionary<string, object>;
             Debug.Log("Got msg data; " + Utilities.Print(data));
             displayNewMsgData(pid, data);
         }
     }
 
     private void displayNewMsgData(string pid, Dictionary<string, object> d) {
-        object move;
+        object value;
         string msg;
 
-        if (d.TryGetValue(KeyIHE, out move)) {
-            int oldPctPenalty = Convert.ToInt32(move);
+        if (d.TryGetValue(KeyIHE, out value)) {
+            int penalty = Convert.ToInt32(value);
             // The penalty is in thousandths of a percent, as scores are, padded to three digits
             // after a "+0." prefix; 5 gives "+0.005%" and 250 gives "+0.250%".
-            msg = "\"I've Had Enough!\" (+0." + (oldPctPenalty < 10 ? "00" : oldPctPenalty < 100 ? "0" : string.Empty) + oldPctPenalty + "%)";
+            msg = "\"I've Had Enough!\" (+0." + (penalty < 10 ? "00" : penalty < 100 ? "0" : string.Empty) + penalty + "%)";
             Debug.Log(msg);
             gc.DisplayMessage(pid, msg);
         }
 
-        if (d.TryGetValue(KeyDRINK, out move)) {
-            List<object> mList = move as List<object>;
-            int sum = mList == null ? Convert.ToInt32(move) : 0;
+        if (d.TryGetValue(KeyDRINK, out value)) {
+            List<object> mList = value as List<object>;
+            int sum = mList == null ? Convert.ToInt32(value) : 0;
             if (mList != null) {
                 for (int ij = mList.Count - 1; ij >= 0; ij--) {
                     sum += Convert.ToInt32(mList[ij]);
@@ -208,14 +208,14 @@ class MsgController {
             gc.DisplayMessage(pid, msg);
         }
 
-        if (d.TryGetValue(KeyMESSAGE, out move)) {
-            List<object> mList = move as List<object>;
+        if (d.TryGetValue(KeyMESSAGE, out value)) {
+            List<object> mList = value as List<object>;
             if (mList == null) {
-                gc.DisplayMessage(pid, move.ToString());
+                gc.DisplayMessage(pid, value.ToString());
             }
             else {
-                for (int _ = 0; _ < mList.Count; _++) {
-                    gc.DisplayMessage(pid, mList[_].ToString());
+                for (int i = 0; i < mList.Count; i++) {
+                    gc.DisplayMessage(pid, mList[i].ToString());
                 }
             }
         }

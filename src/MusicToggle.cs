@@ -9,20 +9,20 @@ internal class MusicToggle
 
 	private void Update()
 	{
-		bool flag;
+		bool isPlaying;
 		if (this.firstRun)
 		{
-			BgmStates a = (BgmStates)UnityEngine.PlayerPrefs.GetInt("bgm", (int)this.Bgm.MusicState);
-			flag = (a == BgmStates.Playing);
-			this.Bgm.MusicState = a;
-			this.Anim.FrameX = ((!flag) ? 1 : 0);
+			BgmStates storedState = (BgmStates)UnityEngine.PlayerPrefs.GetInt("bgm", (int)this.Bgm.MusicState);
+			isPlaying = (storedState == BgmStates.Playing);
+			this.Bgm.MusicState = storedState;
+			this.Anim.FrameX = ((!isPlaying) ? 1 : 0);
 		}
 		else if (GameDataMgr.Instance == null || !GameDataMgr.Instance.IsLocalTurn || GameDataMgr.Instance.TurnState != KoreStates.SobTest)
 		{
 			// FrameX 0 marks playing, so the icon holds the current state before flipping.
-			flag = (this.Anim.FrameX == 0);
-			this.Anim.FrameX = ((!flag) ? 0 : 1);
-			this.Bgm.MusicState = ((!flag) ? BgmStates.Playing : BgmStates.Silenced);
+			isPlaying = (this.Anim.FrameX == 0);
+			this.Anim.FrameX = ((!isPlaying) ? 0 : 1);
+			this.Bgm.MusicState = ((!isPlaying) ? BgmStates.Playing : BgmStates.Silenced);
 			UnityEngine.PlayerPrefs.SetInt("bgm", (int)this.Bgm.MusicState);
 			UnityEngine.PlayerPrefs.Save();
 		}

@@ -34,16 +34,16 @@ public class RensanixDB : MonoBehaviour
 
     public static string BuildGameRules(int roundCount)
     {
-        string[] kardCount = new string[roundCount];
+        string[] rules = new string[roundCount];
         // Each call deals a card that must carry the Persistent flags, and the cards are joined
         // with "@@".
         RensanixDB db = RensanixDB.Instance;
         for (int ix = 0; ix < roundCount; ix++)
         {
             db.NextDrinkard(DrinkardFlags.Persistent, DrinkardFlags.None);
-            kardCount[ix] = db.CurrentTitle + ":" + db.CurrentText;
+            rules[ix] = db.CurrentTitle + ":" + db.CurrentText;
         }
-        return string.Join(GameDataMgr.RuleKardListSeparator, kardCount);
+        return string.Join(GameDataMgr.RuleKardListSeparator, rules);
     }
 
     /// <summary>
@@ -141,22 +141,22 @@ public class RensanixDB : MonoBehaviour
 
     void loadCardsFromJson(string json)
     {
-        var wrapper = MiniJSON.Json.Deserialize(json) as List<object>;
-        Titles = new string[wrapper.Count];
+        var kards = MiniJSON.Json.Deserialize(json) as List<object>;
+        Titles = new string[kards.Count];
         Texts = new string[Titles.Length];
         Flags = new string[Titles.Length];
         ConvertedFlags = new DrinkardFlags[Titles.Length];
 
         for (int ix = 0; ix < Titles.Length; ix++)
         {
-            var deck = wrapper[ix] as List<object>;
+            var kard = kards[ix] as List<object>;
             // Each entry is an array: index 1 is the title, 2 is the text, and the optional 3
             // holds the flag letters.
-            Titles[ix] = (deck[1] + string.Empty).Trim();
-            Texts[ix] = (deck[2] + string.Empty).Trim();
-            if (deck.Count > 3)
+            Titles[ix] = (kard[1] + string.Empty).Trim();
+            Texts[ix] = (kard[2] + string.Empty).Trim();
+            if (kard.Count > 3)
             {
-                Flags[ix] = deck[3] + string.Empty;
+                Flags[ix] = kard[3] + string.Empty;
                 ConvertedFlags[ix] = Flags[ix].Length < 1 ? DrinkardFlags.None : convertFlags(Flags[ix]);
             }
             else

@@ -41,9 +41,9 @@ class RoundScreenController : DGameScreen
         {
             // Middle layouts repeat in turn from round 1, e.g. with 3 layouts rounds 1, 4 and 7
             // use the first one.
-            var isCurrentOdd = ((roundIx < roundCount) && (roundIx > 0))
+            var isCurrentMiddle = ((roundIx < roundCount) && (roundIx > 0))
                 && (i == (roundIx-1) % middleRoundCount);
-            if (isCurrentOdd) ActivateMiddleRounds[i].SetActive(true);
+            if (isCurrentMiddle) ActivateMiddleRounds[i].SetActive(true);
         }
         if (roundIx == 0) ActivateFirstRound.SetActive(true);
         // A round index at or past the round count is the final round.

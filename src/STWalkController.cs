@@ -92,8 +92,8 @@ internal class STWalkController : STestBehaviour{
 		WalkMan.transform.localRotation=Quaternion.Euler(0,0, VelDisplAngle*Vel);
 
 		//move the other items along
-		foreach(Transform shoper in OtherMovingItems){
-			shoper.position=new Vector3(posx, shoper.position.y, shoper.position.z);
+		foreach(Transform item in OtherMovingItems){
+			item.position=new Vector3(posx, item.position.y, item.position.z);
 		}
 
 		if(!stTimer.TimingComplete && stTimer.CountdownT0<=0)
@@ -114,13 +114,13 @@ internal class STWalkController : STestBehaviour{
 
 	void updateMoveLogic(){
 		float dt=Time.deltaTime;
-		float dunkmod=DrunkMod!=null? DrunkMod.DrunkOutput.y : 0;
+		float drunkOffset=DrunkMod!=null? DrunkMod.DrunkOutput.y : 0;
 		//velocity y
 		Vel+=-Mathf.Sign(Vel)*dt*DragConst;
 		// Positive feedback: the further from centre, the more it drifts away.
 		Vel+=Pos.y*dt*InertiaConst;
 		Vel+=stInput.InputValue*dt*InputSpeedMult;
-		Vel+=dunkmod*dt;
+		Vel+=drunkOffset*dt;
 		Vel=Mathf.Clamp(Vel, -1, 1);
 
 		Vector2 newPos=Pos;

@@ -56,9 +56,9 @@ class UVAnimator : MonoBehaviour {
 		int columns = uvAnim.FrameColumns;
 		int cell = AnimationFrameCells[ frameIx ];
 		// Cell maps to FrameX = cell % columns and FrameY = cell / columns.
-		int row = cell % columns;
-		int column = cell / columns;
-		uvAnim.FrameX = row;
-		uvAnim.FrameY = column;
+		int column = cell % columns;
+		int row = cell / columns;
+		uvAnim.FrameX = column;
+		uvAnim.FrameY = row;
 	}
 }
