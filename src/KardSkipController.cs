@@ -26,7 +26,7 @@ public class KardSkipController : MonoBehaviour
                 // Latched so the kard timer is forced only once per screen.
                 skippedKard = true;
                 Debug.Log("Setting kard skip.");
-                try { transform.parent.GetComponent<RensaNixcreenController>().DebugSkipKardTimer(); }
+                try { transform.parent.GetComponent<RensaNixcreenController>().SkipKardTimer(); }
                 catch { /* If this is the final round, we may not have a kard at all. */ }
             }
         }

@@ -60,7 +60,7 @@ public class MultipleChoiceController : MonoBehaviour
 			}
 
 			// callbacks
-			Buttons[i].CallbackOnTrigger += MultipleChoiceController_CallbackOnTrigger;
+			Buttons[i].CallbackOnTrigger += onButtonTriggered;
 		}
 
 		// Single-select always starts with one option selected, the first by default.
@@ -70,7 +70,7 @@ public class MultipleChoiceController : MonoBehaviour
 		onChangeSelection();
 	}
 
-	void MultipleChoiceController_CallbackOnTrigger (OneShotAction obj)
+	void onButtonTriggered (OneShotAction obj)
 	{
 		// A button that is not selected, or any button in single-select, becomes the active index.
 		for (int i=0; i<Buttons.Length; i++)

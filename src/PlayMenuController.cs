@@ -41,7 +41,7 @@ public class PlayMenuController : MonoBehaviour
 
 		// subscribe to button callbacks
 		foreach(ButtonController bc in GetComponentsInChildren<ButtonController>(true))
-			bc.CallbackOnTrigger += btn_CallbackOnTrigger;
+			bc.CallbackOnTrigger += onButtonTriggered;
 	}
 
 	void Update()
@@ -59,7 +59,7 @@ public class PlayMenuController : MonoBehaviour
 		}
 	}
 
-	void btn_CallbackOnTrigger (OneShotAction obj)
+	void onButtonTriggered (OneShotAction obj)
 	{
 		if (toInst != null)
 			return;

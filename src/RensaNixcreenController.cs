@@ -34,7 +34,7 @@ public class RensaNixcreenController : MonoBehaviour
 		get { return (RensanixDB.Instance.CurrentFlags & DrinkardFlags.TimedDrink) != 0; }
 	}
 
-	internal void DebugSkipKardTimer()
+	internal void SkipKardTimer()
 	{
 		if (KardTimer != null) {
 			KardTimer.TimeRemaining = Mathf.Min(KardTimer.TimeRemaining, 2.25f);
