@@ -6,7 +6,7 @@ public enum DatasetTypes
 	Drinkard,
 	Players,
 	MsgList,
-	// Message channels, one per player after the host; GameDataMgr reaches them as (DatasetTypes)(6 + i).
+	// Message channels, one per player after the host; GameDataMgr reaches them as DatasetTypes.M1 + i.
 	M1,
 	M2,
 	M3,

@@ -293,8 +293,8 @@ class GameDataMgr {
 
 		// handle msgs!
 		DatasetTypes dsetType;
-		for (int i = 0, cap = Mathf.Min(Players.Count, dataTypeCount - 6); (IsMaster || wasMaster) && i < cap; i++) {
-			dsetType = (DatasetTypes)(6 + i);
+		for (int i = 0, cap = Mathf.Min(Players.Count, dataTypeCount - (int)DatasetTypes.M1); (IsMaster || wasMaster) && i < cap; i++) {
+			dsetType = DatasetTypes.M1 + i;
 			if (dataToIntegrate.TryGetValue(GetKey(dsetType), out value)) {
 				handleGotMsg(value as Dictionary<string, object>, updateTime);
 			}
@@ -425,8 +425,8 @@ class GameDataMgr {
 
 	#region External Game Control
 	public void UpdateHostMsgs(GameSyncMgr syncMgr) {
-		for (int i = 0, cap = Mathf.Min(Players.Count - 1, dataTypeCount - 6); i < cap; i++) {
-			var dsetType = (DatasetTypes)(6 + i);
+		for (int i = 0, cap = Mathf.Min(Players.Count - 1, dataTypeCount - (int)DatasetTypes.M1); i < cap; i++) {
+			var dsetType = DatasetTypes.M1 + i;
 			syncMgr.SendRequestDataType(dsetType);
 			var dset = getDict(dsetType);
 			if (dset.Count <= 0) { continue; }
@@ -436,7 +436,7 @@ class GameDataMgr {
 	}
 	public DatasetTypes SendToMsgChannel(int ix, Dictionary<string, object> data) {
 		int extraPlayerCount = Players.Count - 1;
-		int totalChannels = Mathf.Min(extraPlayerCount, dataTypeCount - 6);
+		int totalChannels = Mathf.Min(extraPlayerCount, dataTypeCount - (int)DatasetTypes.M1);
 		int channelIx;
 		if (extraPlayerCount <= totalChannels) {
 			// If we haven't over-run our channel count, then just send msg to extraPlayerIx
@@ -445,7 +445,7 @@ class GameDataMgr {
 			// Otherwise round-robin
 			channelIx = (++MsgChannelCounter) % totalChannels;
 		}
-		var dataType = (DatasetTypes)(6 + channelIx); // These technically work since this decision is equal to (myIx - 1) for non-host players
+		var dataType = DatasetTypes.M1 + channelIx; // These technically work since this decision is equal to (myIx - 1) for non-host players
 		var msgDSet = getDict(dataType);
         msgDSet["pid"] = PlayerId;
         msgDSet["ix"] = ix;
