@@ -31,22 +31,22 @@ class CamPositioner : MonoBehaviour {
 
 	private void updateResize() {
 		float size = Cam.orthographicSize;
-		bool bb = size > 1.5f;
+		bool isLargeCam = size > 1.5f;
 		// Toggles between 1x and 1.5x only when the current scale disagrees with the camera size.
-		bool b = transform.localScale == scale;
-		if ( bb == b ) {
-			transform.localScale = bb ? scale * 1.5f : scale;
+		bool isUnscaled = transform.localScale == scale;
+		if ( isLargeCam == isUnscaled ) {
+			transform.localScale = isLargeCam ? scale * 1.5f : scale;
 		}
 	}
 	private void updatePosition() {
-		var scale = (Vector2) transform.lossyScale;
+		var size = (Vector2) transform.lossyScale;
 		float gameHeight = this.Cam.orthographicSize *2;
 		// Object size is subtracted so Pos 0 and 1 keep it fully on screen; Pos 0.5 centres it.
-		float usedHeight = gameHeight - scale.y;
+		float usedHeight = gameHeight - size.y;
 		float gameWidth = this.Cam.orthographicSize * this.Cam.aspect * 2;
-		float usedWidth = gameWidth - scale.x;
+		float usedWidth = gameWidth - size.x;
 		var ul = -.5f *new Vector2( usedWidth, usedHeight );
-		var inGameScales = ul + new Vector2( Pos.x *usedWidth, Pos.y * usedHeight );
-		transform.position = new Vector3( inGameScales.x, inGameScales.y, transform.position.z );
+		var inGamePos = ul + new Vector2( Pos.x *usedWidth, Pos.y * usedHeight );
+		transform.position = new Vector3( inGamePos.x, inGamePos.y, transform.position.z );
 	}
 }

@@ -36,11 +36,11 @@ public class DrinkScreenMethods : MonoBehaviour {
 		Inst = this;
 		MenuAnimator.CallbackOnTrigger += menuAnimHelper;
 		// Both buttons share one handler, which tells them apart by reference.
-		System.Action<OneShotAction> cob = (osa) => {
+		System.Action<OneShotAction> onButton = (osa) => {
 			StartCoroutine(buttonCallback(osa));
 		};
-		HadEnoughButton.CallbackOnTrigger += cob;
-		DrinkPlusButton.CallbackOnTrigger += cob;
+		HadEnoughButton.CallbackOnTrigger += onButton;
+		DrinkPlusButton.CallbackOnTrigger += onButton;
 	}
 
 	public int GetDrinks() {

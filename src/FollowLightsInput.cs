@@ -63,11 +63,10 @@ class FollowLightsInput : STestBehaviour
     }
 
 
-    private void updateTouchInput(Camera mainCam)
+    private void updateTouchInput(Camera cam)
     {
         var count = Input.touchCount;
         if (count < 1) return;
-        var cam = mainCam;
 
         // More touches than lights counts as a mistake: every light loses input and the extra
         // touch is marked with an X.

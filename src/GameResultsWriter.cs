@@ -56,7 +56,7 @@ public class GameResultsWriter : MonoBehaviour
 
 		int[] rankings = GameDataMgr.Instance == null ? DebugScores : GameDataMgr.Instance.GetScoreRankings();
 
-		int ct = 0;
+		int place = 0;
 		int lastScore = -1;
 		for (int i = 0; i < entryPlaces.Length; i++) {
 			// Slots beyond the number of ranked players are hidden.
@@ -67,12 +67,12 @@ public class GameResultsWriter : MonoBehaviour
 			entryPlaces[i].Score = GameDataMgr.Instance == null ? DebugScores[i] : GameDataMgr.Instance.GetScore(rankings[i]);
 			// Tied scores share a place. Scores 5, 5, 9 give 1st, 1st, 3rd.
 			if (lastScore != entryPlaces[i].Score) {
-				ct = i;
+				place = i;
 			}
 			lastScore = entryPlaces[i].Score;
 			string nm = GameDataMgr.Instance == null ? "Debug" : GameDataMgr.Instance.Players[rankings[i]].ToString();
 			// Entries after the first get a leading space.
-			entryPlaces[i].Name = (i == 0 ? string.Empty : " ")+getNumericStr(ct+1)+": "+nm;
+			entryPlaces[i].Name = (i == 0 ? string.Empty : " ")+getNumericStr(place+1)+": "+nm;
 			Debug.Log("i="+i+", score="+lastScore+", entry="+entryPlaces[i].gameObject.name);
 		}
 	}

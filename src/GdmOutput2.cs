@@ -36,7 +36,6 @@ class GdmOutput2 : MonoBehaviour
 			return;
 		}
 
-		string s;
 		{
 			SB.Length = 0;
 			foreach( KeyValuePair<string, object> kv in dict )
@@ -64,8 +63,7 @@ class GdmOutput2 : MonoBehaviour
 
 		// Time 0 is shown when no network clock exists.
 		long t = GameController.Instance == null || GameController.Instance.NetTime == null ? 0 : GameController.Instance.NetTime.LastServerTime;
-		s = string.Format (GeneralFormat, TypeToDisplay, t, SB);
-		outputText.text = s;
+		outputText.text = string.Format (GeneralFormat, TypeToDisplay, t, SB);
 	}
 
 	Dictionary <string, object> getDict()

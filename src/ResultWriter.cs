@@ -59,11 +59,11 @@ public class ResultWriter : MonoBehaviour {
     private string formatScore(int score)
     {
         // Create 3 digit number (e.g. 006), then inject period at beginning.
-        var unsigned = "" + score;
+        var digits = "" + score;
         // Left-pads to three digits, so 6 shows as "0.006%" and 1234 as "0.1234%"; a negative
         // score pads around its minus sign.
-        for(;unsigned.Length < 3; unsigned = "0" + unsigned);
-        return "0." + unsigned + "%";
+        for(;digits.Length < 3; digits = "0" + digits);
+        return "0." + digits + "%";
     }
 	
 	// Instance data.

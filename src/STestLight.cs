@@ -73,14 +73,14 @@ class STestLight : STestBehaviour
 	
 	void Update ()
 	{
-	    var t0 = OnTarget;
+	    var onTarget = OnTarget;
 	    var dt = Time.deltaTime;
 	    var fillMagnitude = dt/SecsToFill;
 	    var deplMagnitude = dt/SecsToEmpty;
 	    
 	    // The cap goes past 1 so a full light stays full briefly after the touch leaves.
-	    Fullness = Mathf.Clamp(Fullness + (t0 ? fillMagnitude : -deplMagnitude), 0f, 1.1f);
-        ActiveWhenOnTarget.SetActive(t0);
+	    Fullness = Mathf.Clamp(Fullness + (onTarget ? fillMagnitude : -deplMagnitude), 0f, 1.1f);
+        ActiveWhenOnTarget.SetActive(onTarget);
         setLightFrame();
 	}
 
