@@ -461,7 +461,7 @@ internal class GameController : MonoBehaviour
 		// Picks a screen from RoundSpecificScreens for a state whose StateScreens slot is null;
 		// the pick depends on which null slot this is and on the current sob-test index.
 		int n = 0;  // number of null screens we've found
-		int nullScreensBefore = 0; //number of null screens before this, times sobtest. sobtest greater than 0 means a both-screen, so screen-1 is drink, screen+1 is sob
+		int nullScreensBefore = 0; //number of null screens before this. sobtest greater than 0 means a both-screen, so screen-1 is drink, screen+1 is sob
 		for (int i = 0; i < StateScreens.Length; ++i)
 		{
 			if (StateScreens[i] == null)
